@@ -1,0 +1,8 @@
+namespace Compass.SpeedLimit.Droid.Core.Settings.UI
+{
+    public enum FilePickerMode
+    {
+        File,
+        Directory
+    }
+}

@@ -1,0 +1,9 @@
+namespace Compass.SpeedLimit.Droid.Core.Base.Presenter
+{
+    public interface IAbstractPresenter
+    {
+        void OnInit();
+
+        void OnLeaving();
+    }
+}
