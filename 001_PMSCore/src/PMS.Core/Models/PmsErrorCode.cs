@@ -7,6 +7,13 @@ namespace Compass.Pms.Authentication.Models
         AccountDoesNotExist,
         UserTokenExpired,
         CookieHeaderMissing,
-        NoPermission
+        NoPermission,
+        UserIsLockedOut = AccountLockedOut,
+        UserBlockedOut = AccountLockedOut,
+        WrongUserNameOrPassword = AccountDoesNotExist,
+        OperationFailed = AccountDoesNotExist,
+        InvalidUserIdOrPassword = AccountDoesNotExist,
+        DoesntHavePermission = NoPermission,
+        InvalidAuthentication = NoPermission
     }
 }

@@ -2,6 +2,7 @@ using Compass.Pms.Authentication.Models;
 using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Core.Entities.RefEntities;
 using Compass.SpeedLimit.Core.Models;
+using SimpleResponse = Compass.SpeedLimit.Core.Models.SimpleResponse;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -2,7 +2,7 @@ using Compass.Pms.Authentication.Models;
 using Compass.Pms.Authentication.Services;
 using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Core.Entities.RefEntities;
-using Compass.SpeedLimit.Core.Exceptions;
+using SimpleResponse = Compass.SpeedLimit.Core.Models.SimpleResponse;
 using Compass.SpeedLimit.Core.Interfaces;
 using Compass.SpeedLimit.Core.Models;
 using Newtonsoft.Json;

@@ -1,0 +1,15 @@
+using System;
+
+namespace Compass.SpeedLimit.Core.PMSExceptions
+{
+	public class PmsDownloadSignsException : Exception
+	{
+		public PmsDownloadSignsException(string message) : base(message)
+		{
+		}
+
+		public PmsDownloadSignsException(string message, Exception inner) : base(message, inner)
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Compass.SpeedLimit.Core.PMSExceptions
+{
+	public class PmsLocalUserNotFoundException : Exception
+	{
+		public PmsLocalUserNotFoundException(string message) : base(message)
+		{
+		}
+
+		public PmsLocalUserNotFoundException(string message, Exception inner) : base(message, inner)
+		{
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Compass.SpeedLimit.Core.PMSExceptions
+{
+	public class PmsSyncException : Exception
+	{
+		public PmsSyncException(string message) : base(message)
+		{
+		}
+
+		public PmsSyncException(string message, Exception inner) : base(message, inner)
+		{
+		}
+	}
+}

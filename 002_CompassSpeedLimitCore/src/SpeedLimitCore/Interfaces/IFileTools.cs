@@ -1,0 +1,7 @@
+namespace Compass.SpeedLimit.Core.Interfaces
+{
+    public interface IFileTools
+    {
+        byte[] GetImageBytes(string path);
+    }
+}
