@@ -1,0 +1,105 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Compass.Pms.Authentication.Models;
+using Compass.Pms.Authentication.Services;
+using Compass.SpeedLimit.Core;
+using Compass.SpeedLimit.Core.Entities;
+using Compass.SpeedLimit.Core.Entities.RefEntities;
+using Compass.SpeedLimit.Core.Models;
+using Compass.SpeedLimit.Core.PMSExceptions;
+using Compass.SpeedLimit.Core.Services;
+using Xunit;
+
+namespace SpeedLimit.Tests
+{
+    [Collection("Pms")]
+    public class PmsServicesTests
+    {
+        [Fact]
+        public async Task AuthenticateUser_AcceptsSeededUserAndSavesItLocally()
+        {
+            using var core = new CoreFixture();
+            var user = await core.Services.AuthenticateUser("surveyor", "Survey1!");
+            Assert.True(user.Id > 0);
+            Assert.Equal(user.Id, core.Services.GetLocalUser(new TestPlatform().HashUsernamePassword("surveyor", "Survey1!")).Id);
+        }
+
+        [Theory]
+        [InlineData("locked", "Locked1!", PmsErrorCode.AccountLockedOut)]
+        [InlineData("viewer", "Viewer1!", PmsErrorCode.NoPermission)]
+        [InlineData("nobody", "secret", PmsErrorCode.AccountDoesNotExist)]
+        public async Task AuthenticateUser_RefusalsCarryPmsErrorCode(string username, string password, PmsErrorCode expected)
+        {
+            using var core = new CoreFixture();
+            var error = await Assert.ThrowsAsync<PmsAuthenticateUserException>(() => core.Services.AuthenticateUser(username, password));
+            Assert.Equal(expected, error.ErrorCode);
+        }
+
+        [Fact]
+        public async Task AuthenticateUser_WrongPasswordLocksLocalCopy()
+        {
+            using var core = new CoreFixture();
+            await core.Services.AuthenticateUser("engineer", "Engineer1!");
+            var error = await Assert.ThrowsAsync<PmsAuthenticateUserException>(() => core.Services.AuthenticateUser("engineer", "wrong"));
+            Assert.Equal(PmsErrorCode.WrongUserNameOrPassword, error.ErrorCode);
+            Assert.True(core.Services.GetLocalUser("engineer").IsLocked);
+        }
+
+        [Fact]
+        public async Task CheckApplicationVersion_LocksBelowMinimumAndUnlocksAgain()
+        {
+            using var core = new CoreFixture();
+            Assert.False((await core.Services.CheckApplicationVersion(new ApplicationVersion(0, 9, 0), true)).IsValid);
+            Assert.True(core.Manager.GetAppInfo().IsLocked);
+            Assert.False((await core.Services.CheckApplicationVersion(new ApplicationVersion(0, 9, 0), false)).IsValid);
+            Assert.True((await core.Services.CheckApplicationVersion(new ApplicationVersion(1, 0, 0), true)).IsValid);
+            Assert.False(core.Manager.GetAppInfo().IsLocked);
+        }
+
+        [Fact]
+        public async Task DoSync_UploadsNewSignWithPhotoAndDownloadsChangesAndDeletions()
+        {
+            using var core = new CoreFixture();
+            var user = await core.Services.AuthenticateUser("surveyor", "Survey1!");
+            var photo = Path.Combine(core.Folder, "photo.jpg");
+            File.WriteAllBytes(photo, new byte[] { 1, 2, 3, 4 });
+            var sign = new Sign { ModifiedById = user.Id, PmsStatusId = 1, MaximumSpeedId1 = 50, Latitude = 53.3, Longitude = -6.2, Description = "new sign" };
+            sign.Images = new[] { new SignImage { CapturedImagePath = photo } };
+            core.Services.SaveSign(sign);
+
+            await core.Services.DoSync(user.EncryptedUsernamePassword);
+
+            Assert.Contains(core.Services.GetStatuses(), s => s.PmsId == 1);
+            var uploaded = core.Services.GetSign(sign.Id);
+            Assert.True(uploaded.IsUploaded && uploaded.PmsId > 0);
+            Assert.Empty(core.Services.GetPendingSignsByUserId(user.Id));
+            var image = core.Services.GetSignImages(sign.Id).Single();
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, await core.Services.GetSignAttachment(image.PmsId, false));
+            var fromPms = core.Services.GetSigns().Where(s => s.Id != sign.Id).ToList();
+            Assert.NotEmpty(fromPms);
+
+            var pms = await PmsClient();
+            var changed = fromPms[0];
+            await pms.UpdateSign(new UpdateSignParameter { PmsSignId = changed.PmsId, StatusId = 1, MaxSpeedId1 = 80, Description = "changed on PMS",
+                Geometry4326 = new Geometry4326 { Type = "Point", Coordinates = new[] { changed.Longitude, changed.Latitude } }, AttachemntRequestDatas = new AttachemntRequestData[0] });
+            await pms.DeleteSign(fromPms[1].PmsId);
+
+            core.Log.Clear();
+            await core.Services.DoSync(user.EncryptedUsernamePassword);
+
+            Assert.Equal("changed on PMS", core.Services.GetSign(changed.Id).Description);
+            Assert.True(core.Services.GetSign(fromPms[1].Id).IsDeleted);
+            Assert.Contains("DownloadSignsFromPms - Count of downloaded signs from PMS: 1", core.Log);
+        }
+
+        private static async Task<PmsWebServices> PmsClient()
+        {
+            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthencticateUser("surveyor", "Survey1!");
+            var client = new Compass.SpeedLimit.Core.Services.BaseClient(AppConfig.ServiceUrl);
+            client.AddCookie("pmstoken", auth.Data.ToString());
+            return new PmsWebServices(client);
+        }
+    }
+}
