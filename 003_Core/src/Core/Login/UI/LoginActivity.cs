@@ -20,13 +20,12 @@ using Android.Content;
 using Android.Util;
 using Android.Net;
 using System;
-using Compass.SpeedLimit.Droid.Core.Fragments.UI;
 using Compass.SpeedLimit.Droid.Core.Map.UI;
 
 namespace Compass.SpeedLimit.Droid.Core.Login.UI
 {
     [Activity(Label = "Speed Limit Signs",
-        MainLauncher = false,
+        MainLauncher = true,
         WindowSoftInputMode = SoftInput.StateHidden,
         Icon = "@drawable/image_sign_logo",
         Theme = "@style/Theme.AppCompat.Light")]

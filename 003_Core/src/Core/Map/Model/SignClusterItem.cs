@@ -6,7 +6,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Model
 {
     public class SignClusterItem : IClusterItem
     {
-        public Sign SignGlobal { get; }
+        public Entities.Sign SignGlobal { get; }
 
         public LatLng Position { get; }
 
@@ -14,7 +14,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Model
 
         public Marker Marker { get; set; }
 
-        public SignClusterItem(Sign signGlobal, string speed)
+        public SignClusterItem(Entities.Sign signGlobal, string speed)
         {
             SignGlobal = signGlobal;
             SpeedValue = speed;

@@ -1,7 +1,5 @@
 using Android.Content;
-using Compass.SpeedLimit.Core.Agents;
 using Compass.SpeedLimit.Core.Interfaces;
-using Compass.SpeedLimit.Core.Update;
 using Compass.SpeedLimit.Droid.Core.Base.Presenter;
 using Compass.SpeedLimit.Droid.Core.Map.UI;
 using System;
@@ -22,7 +20,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Presenter
         private readonly ISpeedLimitsMapView _mapView;
 
         private IEnumerable<StatusSpeedLimit> _speedLimits;
-        private IEnumerable<Sign> _currentListOfSigns;
+        private IEnumerable<Entities.Sign> _currentListOfSigns;
 
         private static int count = 0;
 

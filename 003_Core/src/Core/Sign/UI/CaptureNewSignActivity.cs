@@ -21,7 +21,7 @@ using Newtonsoft.Json;
 
 using System.Collections.Generic;
 
-using Xamarin.Insights;
+using Xamarin;
 
 namespace Compass.SpeedLimit.Droid.Core.Sign.UI
 {

@@ -46,7 +46,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         private View _editLocationLayout;
         private TouchableWrapper _touchableWrapper;
         private View _errorGooglePlayServiceLayout;
-        private ISignFormFragment<int, Core.Entities.Sign> _signFormFormFragment;
+        private ISignFormFragment<int, Entities.Sign> _signFormFormFragment;
         private IMenuItem _sortSignsMenuItem;
         private Button _setLocationButton;
         private TextView _accuracyView;
@@ -376,7 +376,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             return _mapPresenter as IAbstractPresenter;
         }
 
-        public void SetSignFormFragment(ISignFormFragment<int, Core.Entities.Sign> signFormFragment)
+        public void SetSignFormFragment(ISignFormFragment<int, Entities.Sign> signFormFragment)
         {
             _logger?.Info(FragrementTag, nameof(SetSignFormFragment) + "()");
             _signFormFormFragment = signFormFragment;
@@ -387,7 +387,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             ViewSignScreen(null);
         }
 
-        public void ViewSignScreen(Core.Entities.Sign sign)
+        public void ViewSignScreen(Entities.Sign sign)
         {
             _logger.Info(FragrementTag, $"{nameof(ViewSignScreen)}" + "() SingId: " + $"{sign?.Id}");
 
@@ -512,7 +512,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             System.Threading.Tasks.Task.Run(() => GC.Collect());
         }
 
-        public async void ShowSigns(IEnumerable<Core.Entities.Sign> signs)
+        public async void ShowSigns(IEnumerable<Entities.Sign> signs)
         {
             _logger.Info(FragrementTag, nameof(ShowSigns) + "()");
 
@@ -639,7 +639,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             _signFormFormFragment?.ShowSignScreen(-1);
         }
 
-        private LatLngBounds CalculateTheBoundsForSigns(IEnumerable<Core.Entities.Sign> signs)
+        private LatLngBounds CalculateTheBoundsForSigns(IEnumerable<Entities.Sign> signs)
         {
             _logger.Info(FragrementTag, nameof(CalculateTheBoundsForSigns) + "()");
             var builder = new LatLngBounds.Builder();
@@ -657,7 +657,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             _googleMap.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(box, /*padding*/ 75));
         }
 
-        private void ZoomToSign(Core.Entities.Sign sign)
+        private void ZoomToSign(Entities.Sign sign)
         {
             _logger.Info(FragrementTag, nameof(ZoomToSign) + "()");
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Compass.Pms.Authentication.Helpers;
 using Compass.SpeedLimit.Core;
-using Compass.SpeedLimit.Core.Database;
 using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Core.Interfaces;
 using Compass.SpeedLimit.Core.Models;

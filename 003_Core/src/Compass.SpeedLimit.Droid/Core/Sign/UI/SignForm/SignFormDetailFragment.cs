@@ -9,7 +9,6 @@ using Android.Widget;
 using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Core.Entities.RefEntities;
 using Compass.SpeedLimit.Core.Interfaces;
-using Compass.SpeedLimit.Common;
 using Compass.SpeedLimit.Droid.Core.Base.Adapters;
 using Compass.SpeedLimit.Droid.Core.Base.Presenter;
 using Compass.SpeedLimit.Droid.Core.Base.UI;

@@ -13,7 +13,6 @@ using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Droid.Core.Map.Model;
 using Compass.SpeedLimit.Droid.Core.Map.UI;
 using Compass.SpeedLimit.Droid.Core.Sign.Exceptions;
-using Compass.SpeedLimit.Droid.Core.Sign.Images;
 using Compass.SpeedLimit.Droid.Core.Sign.Model;
 using Compass.SpeedLimit.Droid.Utilities;
 using Newtonsoft.Json;

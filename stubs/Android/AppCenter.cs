@@ -1,0 +1,24 @@
+// Stand-in for Microsoft.AppCenter (+ .Analytics, .Crashes), as the app calls it: nothing is sent anywhere.
+using System;
+using System.Collections.Generic;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        public static void Start(string appSecret, params Type[] services) { }
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public class Analytics
+    {
+        public static void TrackEvent(string name, IDictionary<string, string> properties = null) { }
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public class Crashes { }
+}
