@@ -1,5 +1,5 @@
 // Stand-in for the AndroidX libraries (Xamarin.AndroidX.AppCompat, .Fragment, .Core, .Preference), as the app calls them.
-// The device drives the fragments' lifecycle; the managers here keep which fragment sits in which container.
+// The device (Device/Device.cs) drives the fragments' lifecycle; the managers keep which fragment sits in which container.
 using System.Collections.Generic;
 using System.Linq;
 using Android.App;
@@ -19,6 +19,12 @@ namespace AndroidX.Fragment.App
     {
         private FragmentManager _childFragmentManager;
 
+        // The device's bookkeeping: 0 none, 1 view created, 2 activity created, 3 resumed; the view OnCreateView gave.
+        internal int State;
+        internal View RootView;
+
+        internal FragmentManager ChildManager => _childFragmentManager;
+
         public FragmentActivity Activity { get; internal set; }
 
         public Context Context => Activity;
@@ -27,7 +33,7 @@ namespace AndroidX.Fragment.App
 
         public FragmentManager FragmentManager { get; internal set; }
 
-        public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManager(Activity);
+        public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManager(Activity) { Parent = this };
 
         public int Id { get; internal set; }
 
@@ -51,11 +57,11 @@ namespace AndroidX.Fragment.App
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
-        public void RequestPermissions(string[] permissions, int requestCode) { }
+        public void RequestPermissions(string[] permissions, int requestCode) => Android.Host.Device.Current?.RequestPermissions(this, permissions, requestCode);
 
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
 
-        public void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
+        public void StartActivityForResult(Intent intent, int requestCode) => Android.Host.Device.Current?.StartActivity(Activity, intent, requestCode, this);
     }
 
     public class DialogFragment : Fragment
@@ -102,6 +108,9 @@ namespace AndroidX.Fragment.App
 
         internal FragmentActivity Host { get; }
 
+        // The fragment whose child manager this is (null: the activity's own).
+        internal Fragment Parent;
+
         public Fragment FindFragmentById(int id) => Fragments.LastOrDefault(fragment => fragment.Id == id);
 
         public Fragment FindFragmentByTag(string tag) => Fragments.LastOrDefault(fragment => fragment.Tag == tag);
@@ -124,14 +133,7 @@ namespace AndroidX.Fragment.App
 
         public int Commit()
         {
-            foreach (var replacement in _replacements)
-            {
-                _manager.Fragments.RemoveAll(fragment => fragment.Id == replacement.Key);
-                replacement.Value.Id = replacement.Key;
-                replacement.Value.FragmentManager = _manager;
-                replacement.Value.Activity = _manager.Host;
-                _manager.Fragments.Add(replacement.Value);
-            }
+            Android.Host.Device.Commit(_manager, _replacements);
             return 0;
         }
     }
@@ -199,11 +201,16 @@ namespace AndroidX.Preference
 
         public string Summary { get; set; }
 
+        internal string Title { get; set; }
+
         internal PreferenceManager PreferenceManager { get; set; }
 
         public ISharedPreferences SharedPreferences => PreferenceManager?.SharedPreferences;
 
         public event System.EventHandler<PreferenceClickEventArgs> PreferenceClick;
+
+        // A tap: a check box flips (and saves); then the click listener hears of it.
+        internal virtual void PerformClick() => PreferenceClick?.Invoke(this, new PreferenceClickEventArgs(this));
 
         public class PreferenceClickEventArgs : System.EventArgs
         {
@@ -221,6 +228,12 @@ namespace AndroidX.Preference
         private bool _checked;
 
         public CheckBoxPreference(Context context) : base(context) { }
+
+        internal override void PerformClick()
+        {
+            Checked = !Checked;
+            base.PerformClick();
+        }
 
         public bool Checked
         {
@@ -250,7 +263,11 @@ namespace AndroidX.Preference
 
         public abstract void OnCreatePreferences(Bundle savedInstanceState, string rootKey);
 
-        public void SetPreferencesFromResource(int preferencesResId, string key) { }
+        public void SetPreferencesFromResource(int preferencesResId, string key)
+        {
+            Preferences.Clear();
+            Preferences.AddRange(Android.Host.Inflater.Preferences(Context, PreferenceManager, preferencesResId));
+        }
 
         public Preference FindPreference(string key) => Preferences.FirstOrDefault(preference => preference.Key == key);
     }

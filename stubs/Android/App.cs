@@ -1,5 +1,5 @@
 // Stand-in for Android's Android.App namespace (activities, the application, dialogs, attributes), as the app calls it.
-// The device (a later part) drives the lifecycle; these classes hold the state and the overridable hooks.
+// The device (Device/Device.cs) drives the lifecycle; these classes hold the state and the overridable hooks.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -65,6 +65,12 @@ namespace Android.App
         internal Result ResultCode = Result.Canceled;
         internal Intent ResultData;
 
+        // The device's bookkeeping: 0 destroyed, 1 created (or stopped), 2 started, 3 resumed; who asked for a result.
+        internal int State;
+        internal Activity Caller;
+        internal int RequestCode = -1;
+        internal AndroidX.Fragment.App.Fragment RequestFragment;
+
         public Intent Intent { get; set; }
 
         public string Title { get; set; }
@@ -87,6 +93,7 @@ namespace Android.App
         protected virtual void OnStart() { }
         protected virtual void OnResume() { }
         protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
@@ -95,13 +102,21 @@ namespace Android.App
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual void OnBackPressed() => Finish();
 
+        internal void PerformCreate(Bundle bundle) => OnCreate(bundle);
+        internal void PerformStart() => OnStart();
+        internal void PerformResume() => OnResume();
+        internal void PerformPause() => OnPause();
+        internal void PerformStop() => OnStop();
+        internal void PerformDestroy() => OnDestroy();
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
         public void SetContentView(int layoutResID) => ContentView = LayoutInflater.Inflate(layoutResID, null);
 
         public View FindViewById(int id) => ContentView?.FindViewById(id);
 
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode) { }
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => Android.Host.Device.Current?.StartActivity(this, intent, requestCode, null);
 
         public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
@@ -111,7 +126,11 @@ namespace Android.App
             ResultData = data;
         }
 
-        public virtual void Finish() => IsFinishing = true;
+        public virtual void Finish()
+        {
+            IsFinishing = true;
+            Android.Host.Device.Current?.Finish(this);
+        }
 
         public void RunOnUiThread(Action action) => Handler.RunOnUiThread(action);
     }

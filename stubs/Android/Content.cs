@@ -28,7 +28,7 @@ namespace Android.Content
         internal static string DataFolder = Path.Combine(Path.GetTempPath(), "android-" + Guid.NewGuid().ToString("N"));
         internal static string AppPackageName;
         internal static readonly HashSet<string> GrantedPermissions = new HashSet<string>();
-        private static readonly Dictionary<string, SharedPreferences> Preferences = new Dictionary<string, SharedPreferences>();
+        internal static readonly Dictionary<string, SharedPreferences> Preferences = new Dictionary<string, SharedPreferences>();
 
         public string PackageName => AppPackageName;
 
@@ -51,7 +51,8 @@ namespace Android.Content
         {
             lock (Preferences)
             {
-                if (!Preferences.TryGetValue(name ?? "", out var preferences)) Preferences[name ?? ""] = preferences = new SharedPreferences();
+                if (!Preferences.TryGetValue(name ?? "", out var preferences))
+                    Preferences[name ?? ""] = preferences = new SharedPreferences(Path.Combine(DataFolder, "shared_prefs", (name ?? "") + ".json"));
                 return preferences;
             }
         }
@@ -73,11 +74,15 @@ namespace Android.Content
         public Permission CheckSelfPermission(string permission) =>
             GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
 
-        public virtual void StartActivity(Intent intent) { }
+        public virtual void StartActivity(Intent intent) => Android.Host.Device.Current?.StartActivity(this, intent, -1, null);
 
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
-        public virtual ComponentName StartService(Intent service) => null;
+        public virtual ComponentName StartService(Intent service)
+        {
+            Android.Host.Device.Current?.StartService(service);
+            return null;
+        }
     }
 
     public class ContextWrapper : Context { }
@@ -173,10 +178,25 @@ namespace Android.Content
         void OnSharedPreferenceChanged(ISharedPreferences sharedPreferences, string key);
     }
 
-    // One preferences file, kept in memory; listeners hear of each key whose value changed.
+    // One preferences file, kept in memory and saved as JSON; listeners hear of each key whose value changed.
     internal sealed class SharedPreferences : Java.Lang.Object, ISharedPreferences
     {
         internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
+        private readonly string _file;
+
+        internal SharedPreferences(string file)
+        {
+            _file = file;
+            if (!File.Exists(file)) return;
+            foreach (var p in System.Text.Json.JsonDocument.Parse(File.ReadAllText(file)).RootElement.EnumerateObject())
+                Values[p.Name] = p.Value.ValueKind switch
+                {
+                    System.Text.Json.JsonValueKind.True => true,
+                    System.Text.Json.JsonValueKind.False => false,
+                    System.Text.Json.JsonValueKind.Number => p.Value.GetInt32(),
+                    _ => (object)p.Value.GetString()
+                };
+        }
         private readonly List<ISharedPreferencesOnSharedPreferenceChangeListener> _listeners = new List<ISharedPreferencesOnSharedPreferenceChangeListener>();
 
         private T Get<T>(string key, T defValue)
@@ -207,6 +227,8 @@ namespace Android.Content
                     else Values[change.Key] = change.Value;
                     changed.Add(change.Key);
                 }
+                Directory.CreateDirectory(Path.GetDirectoryName(_file));
+                File.WriteAllText(_file, System.Text.Json.JsonSerializer.Serialize(Values));
             }
             ISharedPreferencesOnSharedPreferenceChangeListener[] listeners;
             lock (_listeners) listeners = _listeners.ToArray();

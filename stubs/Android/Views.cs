@@ -1,5 +1,5 @@
 // Stand-in for Android's Android.Views, Android.Views.Animations and Android.Views.InputMethods namespaces, as the app
-// calls them. Inflating layouts and menus from the app's XML is the device's part; here Inflate builds nothing yet.
+// calls them. Inflating layouts and menus from the app's XML is the device's part (Device/Inflater.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -105,18 +105,21 @@ namespace Android.Views
 
         public Context Context { get; }
 
+        // The fragment whose view this inflater builds (its <fragment>s go to its ChildFragmentManager).
+        internal AndroidX.Fragment.App.Fragment Owner;
+
         public static LayoutInflater From(Context context) => (LayoutInflater)context.GetSystemService(Context.LayoutInflaterService);
 
         public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
-        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => null;
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Android.Host.Inflater.Inflate(this, resource, root, attachToRoot);
     }
 
     public class MenuInflater : Java.Lang.Object
     {
         public MenuInflater(Context context) { }
 
-        public void Inflate(int menuRes, IMenu menu) { }
+        public void Inflate(int menuRes, IMenu menu) => Android.Host.Inflater.InflateMenu(menuRes, menu);
     }
 
     public interface IMenu
@@ -139,6 +142,9 @@ namespace Android.Views
     internal sealed class Menu : Java.Lang.Object, IMenu
     {
         internal readonly List<MenuItem> Items = new List<MenuItem>();
+
+        // The fragments whose items the device added (the menu is built again when they change).
+        internal AndroidX.Fragment.App.Fragment[] Owners = new AndroidX.Fragment.App.Fragment[0];
 
         public IMenuItem FindItem(int id) => Items.FirstOrDefault(item => item.ItemId == id);
     }

@@ -41,6 +41,9 @@ namespace Android.Widget
 
         public string Hint { get; set; }
 
+        // android:inputType="textPassword": the screen shows dots.
+        internal bool Password { get; set; }
+
         public TextUtils.TruncateAt Ellipsize { get; set; }
 
         public void SetSingleLine(bool singleLine) { }
@@ -267,13 +270,17 @@ namespace Android.Widget
 
         public PopupMenu(Context context, View anchor) { _context = context; }
 
+        internal Context Context => _context;
+
         public IMenu Menu { get; } = new Android.Views.Menu();
 
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
 
         public void Inflate(int menuRes) => new MenuInflater(_context).Inflate(menuRes, Menu);
 
-        public void Show() { }
+        public void Show() => Android.Host.Device.Current?.ShowPopup(this);
+
+        internal void PerformItemClick(IMenuItem item) => MenuItemClick?.Invoke(this, new MenuItemClickEventArgs(item));
 
         public class MenuItemClickEventArgs : EventArgs
         {
