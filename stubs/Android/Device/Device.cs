@@ -21,7 +21,7 @@ using AndroidX.Preference;
 
 namespace Android.Host
 {
-    public sealed class Device : IDisposable
+    public sealed partial class Device : IDisposable
     {
         internal static Device Current;
         private readonly UiLoop _ui;
