@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Essentials and Xamarin.Insights, as the app calls them.
-// Analytics go nowhere; the camera and the gallery answer what the device hands them (nothing yet: cancelled).
+// Analytics go nowhere; the camera and the gallery answer the file the device was handed (none: cancelled).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,8 +48,8 @@ namespace Xamarin.Essentials
 
     public static class MediaPicker
     {
-        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Android.Host.Device.Current?.TakeMedia(true));
 
-        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult<FileResult>(null);
+        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Task.FromResult(Android.Host.Device.Current?.TakeMedia(false));
     }
 }

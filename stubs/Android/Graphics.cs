@@ -33,8 +33,11 @@ namespace Android.Graphics
 
         public int Height { get; }
 
-        // The image file it was decoded from, if any.
+        // What it was decoded from, if anything: the image file, or "N bytes".
         internal string Source { get; }
+
+        // The drawables drawn on it (resource ids), in order.
+        internal List<int> Drawn { get; } = new List<int>();
 
         public static Bitmap CreateBitmap(int width, int height, Config config) =>
             width > 0 && height > 0 ? new Bitmap(width, height, null) : throw new Java.Lang.IllegalArgumentException("width and height must be > 0");
@@ -58,13 +61,14 @@ namespace Android.Graphics
         public static Bitmap DecodeFile(string pathName, Options opts) =>
             File.Exists(pathName) && opts?.InJustDecodeBounds != true ? new Bitmap(0, 0, pathName) : null;
 
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => data == null ? null : new Bitmap(0, 0, null);
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => data == null || length <= 0 ? null : new Bitmap(0, 0, $"{length} bytes");
     }
 
     public class Canvas : Java.Lang.Object
     {
         public Canvas(Bitmap bitmap)
         {
+            Bitmap = bitmap;
             Width = bitmap.Width;
             Height = bitmap.Height;
         }
@@ -72,6 +76,8 @@ namespace Android.Graphics
         public int Width { get; }
 
         public int Height { get; }
+
+        internal Bitmap Bitmap { get; }
     }
 }
 
@@ -85,7 +91,7 @@ namespace Android.Graphics.Drawables
 
         public void SetBounds(int left, int top, int right, int bottom) { }
 
-        public void Draw(Canvas canvas) { }
+        public virtual void Draw(Canvas canvas) { }
     }
 
     public class BitmapDrawable : Drawable
@@ -93,6 +99,13 @@ namespace Android.Graphics.Drawables
         internal BitmapDrawable(int resourceId) { ResourceId = resourceId; }
 
         internal int ResourceId { get; }
+
+        // A drawable resource has its image's size (the app's PNG).
+        public override int IntrinsicWidth => Android.Host.Device.DrawableSize(ResourceId).X;
+
+        public override int IntrinsicHeight => Android.Host.Device.DrawableSize(ResourceId).Y;
+
+        public override void Draw(Canvas canvas) => canvas.Bitmap.Drawn.Add(ResourceId);
     }
 
     public class LayerDrawable : Drawable
@@ -104,6 +117,11 @@ namespace Android.Graphics.Drawables
         public override int IntrinsicWidth => Max(layer => layer.IntrinsicWidth);
 
         public override int IntrinsicHeight => Max(layer => layer.IntrinsicHeight);
+
+        public override void Draw(Canvas canvas)
+        {
+            foreach (var layer in _layers) layer.Draw(canvas);
+        }
 
         private int Max(Func<Drawable, int> size)
         {

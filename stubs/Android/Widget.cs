@@ -27,7 +27,16 @@ namespace Android.Webkit
 
         public string Url { get; private set; }
 
-        public void LoadUrl(string url) => Url = url;
+        public string Title { get; private set; }
+
+        // file:///android_asset/ is the app's Assets folder; the page's <title> shows what loaded.
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            var asset = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Host.Device.Current.App.Location), "Assets", url.Replace("file:///android_asset/", ""));
+            Title = url.StartsWith("file:///android_asset/") && System.IO.File.Exists(asset)
+                ? System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(asset), "<title>(.*?)</title>").Groups[1].Value : "Webpage not available";
+        }
     }
 }
 

@@ -52,7 +52,7 @@ namespace Android.Host
             };
         }
 
-        private static Dictionary<string, int> Names(string kind) => _names.TryGetValue(kind, out var names) ? names : new Dictionary<string, int>();
+        internal static Dictionary<string, int> Names(string kind) => _names.TryGetValue(kind, out var names) ? names : new Dictionary<string, int>();
 
         private static string Unescape(string value) =>
             value.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n").Replace("\\@", "@");

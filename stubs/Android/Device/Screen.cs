@@ -30,6 +30,7 @@ namespace Android.Host
                 if (device.Popup != null)
                     text.AppendLine("  popup: " + string.Join(" | ", ((Views.Menu)device.Popup.Menu).Items.Where(i => i.IsVisible).Select(i => $"{Inflater.IdName(i.ItemId)} \"{i.TitleFormatted}\"")));
                 if (activity.ActionBar.DisplayHomeAsUp) text.AppendLine("  up: yes");
+                device.DumpMap(text);
             }
             if (device.TopDialog is Dialog dialog)
             {
@@ -43,7 +44,7 @@ namespace Android.Host
                 }
             }
             lock (Toast.Shown)
-                for (; device.ToastsSeen < Toast.Shown.Count; device.ToastsSeen++) text.AppendLine($"  toast: {Toast.Shown[device.ToastsSeen]}");
+                for (; device.ToastsSeen < Toast.Shown.Count; device.ToastsSeen++) text.AppendLine($"  toast: {Toast.Shown[device.ToastsSeen].Replace(" \n", "\n").Replace("\n", " ")}");
             lock (device.Events)
                 for (; device.EventsSeen < device.Events.Count; device.EventsSeen++) text.AppendLine($"  event: {device.Events[device.EventsSeen]}");
             return text.ToString();
@@ -54,7 +55,7 @@ namespace Android.Host
         {
             if (view == null || view.Visibility != ViewStates.Visible) return;
             var line = Line(view);
-            if (line != null) text.AppendLine(indent + line + (view.Enabled ? "" : " (disabled)"));
+            if (line != null) text.AppendLine(indent + line + Device.BackgroundName(view) + (view.Enabled ? "" : " (disabled)"));
             if (view is ListView list)
             {
                 var rows = Rows(list.Adapter, list);
@@ -83,9 +84,9 @@ namespace Android.Host
                 case ProgressBar progress:
                     return $"{head}: {progress.Progress}/{progress.Max}";
                 case WebView web:
-                    return $"{head}: {web.Url}";
-                case ImageView _:
-                    return head;
+                    return $"{head}: {web.Url} \"{web.Title}\"";
+                case ImageView image:
+                    return head + Device.ImageText(image);
                 case ViewGroup _:
                     return view.GetType().Assembly == typeof(View).Assembly ? null : head;
                 default:

@@ -31,6 +31,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
                 case BluetoothDevice.ActionAclDisconnected:
                     {
                         var externalDeviceDisConnected = GetExternalGpsDeviceName(intent);
+                        if (externalDeviceDisConnected == null) break;
                         _log.Info(Tag,$"Disconnected External Device name: {externalDeviceDisConnected}");
                         StopGpsService(context);
                         Toast.MakeText(context, "External GPS disconnected", ToastLength.Short).Show();
@@ -40,6 +41,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
                 case BluetoothDevice.ActionAclConnected:
                     {
                         var externalDeviceConnected = GetExternalGpsDeviceName(intent);
+                        if (externalDeviceConnected == null) break;
                         _log.Info(Tag, $"Connected External Device name: {externalDeviceConnected}");
                         StartGPSService(context);
                         Toast.MakeText(context, "External GPS connected with name: " + System.Environment.NewLine + externalDeviceConnected, ToastLength.Short).Show();
