@@ -15,6 +15,8 @@ namespace Android.Host
     public sealed partial class Device
     {
         // The map of the top activity's SupportMapFragment, or null.
+        public GoogleMap Map => Ui(TopMap);
+
         private GoogleMap TopMap() =>
             Top == null ? null : Fragments(Top).OfType<SupportMapFragment>().FirstOrDefault(f => f.State > 0)?.Map;
 
@@ -66,7 +68,8 @@ namespace Android.Host
         internal static string ImageText(ImageView view)
         {
             if (view.Bitmap != null)
-                return $": bitmap {view.Bitmap.Width}x{view.Bitmap.Height}" + (view.Bitmap.Source != null ? " from " + Path.GetFileName(view.Bitmap.Source) : "");
+                return ": bitmap" + (view.Bitmap.Width > 0 ? $" {view.Bitmap.Width}x{view.Bitmap.Height}" : "")
+                    + (view.Bitmap.Source != null ? " from " + Path.GetFileName(view.Bitmap.Source) : "");
             return view.ResourceId != 0 ? ": " + DrawableName(view.ResourceId) : "";
         }
 

@@ -56,6 +56,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         private SignDetail _currentSignDetail;
         private const string FragrementTag = "SignFormDetailFragment";
         private bool _editScreen;
+        private Compass.SpeedLimit.Core.Entities.Sign _shownSign;
 
         public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSucess;
         public event SignFormFragment.OnSignUploadCanceledEvent OnSignUploadCanceled;
@@ -222,6 +223,8 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             {
                 _currentSignDetail.MaintenancePriority = maintenancePriorityAdapter[args.Position]?.PmsId;
             };
+
+            if (_shownSign != null && !_editScreen) ShowSignScreen(_shownSign);
         }
 
         public void SetSpeedLimits(IEnumerable<StatusSpeedLimit> speedSignLimits)
@@ -294,6 +297,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         {
             _logger.Info(FragrementTag, "ShowSignScreen() SignId: " + sign?.Id);
             _editScreen = false;
+            _shownSign = sign;
 
             _signFormDetailView.SetViewAndChildrenEnabled(false);
 
