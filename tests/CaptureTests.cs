@@ -132,13 +132,7 @@ namespace SpeedLimit.Tests
 
         private static Device NewSignScreen()
         {
-            var device = DeviceFixture.StartApp();
-            device.Select("spinnerCounties", "Carlow CoCo");
-            device.Type("etUsername", "surveyor");
-            device.Type("etPassword", "Survey1!");
-            device.Tap("btnLogin");
-            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnCaptureData") != null), device.Screen());
-            device.Dialog("OK");
+            var device = DeviceFixture.LoggedIn();
             device.Tap("btnCaptureData");
             Assert.True(device.WaitFor(() => device.Find("SignFormDetailStatusSpinner") is Spinner s && s.Adapter?.Count > 1), device.Screen());
             return device;

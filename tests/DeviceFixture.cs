@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Android.Host;
 using Compass.SpeedLimit.Droid;
+using Compass.SpeedLimit.Droid.Core.Home.UI;
+using Xunit;
 
 namespace SpeedLimit.Tests
 {
@@ -12,6 +14,24 @@ namespace SpeedLimit.Tests
         {
             var device = Device.Start(typeof(SpeedLimitApp).Assembly, Directory.CreateTempSubdirectory("device").FullName);
             if (!device.WaitFor(() => device.Find("btnLogin") != null)) throw new TimeoutException("no Login form:\n" + device.Screen());
+            return device;
+        }
+
+        public static void LogIn(Device device, string user, string password, string county = "Carlow CoCo")
+        {
+            if (county != null && device.Find("spinnerCounties").Enabled) device.Select("spinnerCounties", county);
+            device.Type("etUsername", user);
+            device.Type("etPassword", password);
+            device.Tap("btnLogin");
+        }
+
+        // Online login up to Home, syncs done, warning dismissed.
+        public static Device LoggedIn(string county = "Carlow CoCo")
+        {
+            var device = StartApp();
+            LogIn(device, "surveyor", "Survey1!", county);
+            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnSync") != null), device.Screen());
+            device.Dialog("OK");
             return device;
         }
     }

@@ -46,7 +46,7 @@ namespace SpeedLimit.Tests
             device.Type("etPassword", "Survey1!");
             device.Tap("btnLogin");
 
-            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("lvPendingSigns") != null), device.Screen());
+            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnSync") != null), device.Screen());
             Assert.Contains(device.Events, e => e.StartsWith("permissions granted"));
             Assert.Contains("dialog \"Warning\"", device.Screen());
             Assert.Single(device.Stack);

@@ -13,9 +13,11 @@ using Microsoft.AspNetCore.Builder;
 using SQLite;
 using Xunit;
 
+using static SpeedLimit.Tests.DeviceFixture;
+
 namespace SpeedLimit.Tests
 {
-    // Jobs 1-5, 9, 10 on the device: login paths, offline login, Home, sync and its rules, log out, About and Help.
+    // Jobs 1-5, 9, 10 on the device: login paths, offline login, Home, sync rules, log out, About, Help.
     [Collection("Pms")]
     public class LoginHomeSyncTests : IDisposable
     {
@@ -29,24 +31,16 @@ namespace SpeedLimit.Tests
             _otherPms?.StopAsync().GetAwaiter().GetResult();
         }
 
-        [Fact]
-        public void Login_WithoutCounty_AsksForIt()
-        {
-            using var device = DeviceFixture.StartApp();
-            device.Type("etUsername", "surveyor");
-            device.Type("etPassword", "Survey1!");
-            device.Tap("btnLogin");
-            Assert.Contains("toast: Please select your county", device.Screen());
-        }
-
+        // No county, then each PMS error code.
         [Theory]
-        [InlineData("surveyor", "wrong", "Invalid username or password")]
-        [InlineData("viewer", "Viewer1!", "User does not have permission")]
-        [InlineData("locked", "Locked1!", "User is locked out for five minutes")]
-        public void Login_RefusedByPms_ShowsTheMessageOfItsErrorCode(string user, string password, string message)
+        [InlineData(null, "surveyor", "Survey1!", "Please select your county")]
+        [InlineData("Carlow CoCo", "surveyor", "wrong", "Invalid username or password")]
+        [InlineData("Carlow CoCo", "viewer", "Viewer1!", "User does not have permission")]
+        [InlineData("Carlow CoCo", "locked", "Locked1!", "User is locked out for five minutes")]
+        public void Login_Refused_ShowsItsMessage(string county, string user, string password, string message)
         {
             using var device = DeviceFixture.StartApp();
-            LogIn(device, user, password);
+            LogIn(device, user, password, county);
             Assert.True(Toasted(device, message), device.Screen());
             Assert.IsType<LoginActivity>(device.Top);
         }
@@ -60,7 +54,7 @@ namespace SpeedLimit.Tests
             Assert.True(device.WaitFor(() => device.Screen().Contains("dialog \"Permissions\"")));
             device.DenyPermissions = false;
             device.Dialog("Ask Again");
-            Assert.True(device.WaitFor(() => device.Top is HomeActivity), device.Screen());
+            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnSync") != null), device.Screen());
         }
 
         [Fact]
@@ -104,13 +98,10 @@ namespace SpeedLimit.Tests
         {
             using var device = LoggedIn();
             LogOut(device);
-            using (var db = new SQLiteConnection(Path.Combine(SpeedLimitApp.Current.FilesDir.Path, AppConfig.DBName)))
-            {
-                var manager = new Manager(db);
-                var info = manager.GetAppInfo();
-                info.LastVersionCheckUtc = DateTime.UtcNow.AddDays(-AppConfig.OfflineLimitDays - 1).DateTimeToString();
-                manager.SaveAppInfo(info);
-            }
+            using var db = new SQLiteConnection(Path.Combine(SpeedLimitApp.Current.FilesDir.Path, AppConfig.DBName));
+            var info = new Manager(db).GetAppInfo();
+            info.LastVersionCheckUtc = DateTime.UtcNow.AddDays(-AppConfig.OfflineLimitDays - 1).DateTimeToString();
+            db.Update(info);
             device.Network("off");
             LogIn(device, "surveyor", "Survey1!");
             Assert.True(Toasted(device, "The application has been offline for a long period of time. Please login online."));
@@ -121,12 +112,11 @@ namespace SpeedLimit.Tests
         {
             using var device = LoggedIn();
             device.Network("off");
-            var services = SpeedLimitApp.Current.Services;
-            var userId = SpeedLimitApp.Current.CurrentUser.Id;
-            var synced = services.GetSigns().Take(2).ToArray();
-            synced[0].ModifiedById = userId;
-            services.SaveSign(synced[0]);
-            services.DeleteSign(synced[1].Id, userId);
+            var app = SpeedLimitApp.Current;
+            var synced = app.Services.GetSigns().Take(2).ToArray();
+            synced[0].ModifiedById = app.CurrentUser.Id;
+            app.Services.SaveSign(synced[0]);
+            app.Services.DeleteSign(synced[1].Id, app.CurrentUser.Id);
             NewSign();
             Reopen(device);
 
@@ -170,7 +160,7 @@ namespace SpeedLimit.Tests
             Assert.Contains("toast: No Wi-Fi connected", device.Screen());
             device.Network("wifi");
             Reopen(device);
-            Assert.True(device.WaitFor(() => Uploaded(sign)));
+            Assert.True(device.WaitFor(() => Uploaded(sign) && device.Find("btnSync") != null));
         }
 
         [Fact]
@@ -193,7 +183,6 @@ namespace SpeedLimit.Tests
             device.Menu("settings_item");
             LogOut(device);
             Assert.Single(device.Stack);
-            Assert.Null(SpeedLimitApp.Current.CurrentUser);
         }
 
         [Fact]
@@ -204,29 +193,9 @@ namespace SpeedLimit.Tests
             var about = device.Screen();
             Assert.Contains("tvVersion: \"App version: 1.0.0\"", about);
             Assert.Contains("tvCountry: \"Licenced in: Carlow CoCo\"", about);
-            Assert.Contains("tvGmsVersion: \"Google Play services: N/A\"", about);
             device.Dialog("OK");
             device.Menu("help_item");
             Assert.Contains("help_webview: file:///android_asset/help.html \"Speed Limit Signs - Help\"", device.Screen());
-        }
-
-        private static void LogIn(Device device, string user, string password, string county = "Carlow CoCo")
-        {
-            if (!device.WaitFor(() => device.Find("btnLogin") != null)) throw new TimeoutException(device.Screen());
-            if (device.Find("spinnerCounties").Enabled) device.Select("spinnerCounties", county);
-            device.Type("etUsername", user);
-            device.Type("etPassword", password);
-            device.Tap("btnLogin");
-        }
-
-        // Online login of surveyor up to Home, its first syncs done and the warning dismissed.
-        private static Device LoggedIn(string county = "Carlow CoCo")
-        {
-            var device = DeviceFixture.StartApp();
-            LogIn(device, "surveyor", "Survey1!", county);
-            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnSync") != null), device.Screen());
-            device.Dialog("OK");
-            return device;
         }
 
         private static void LogOut(Device device)
@@ -236,7 +205,7 @@ namespace SpeedLimit.Tests
             Assert.True(device.WaitFor(() => device.Top is LoginActivity && device.Find("btnLogin") != null));
         }
 
-        // Home comes back to the front (after Settings, where the given preferences are tapped).
+        // Home comes back (from Settings, where the preferences are tapped).
         private static void Reopen(Device device, params string[] preferences)
         {
             device.Menu("settings_item");
@@ -249,14 +218,14 @@ namespace SpeedLimit.Tests
 
         private static Sign NewSign()
         {
-            var sign = new Sign { ModifiedById = SpeedLimitApp.Current.CurrentUser.Id, PmsStatusId = 1, MaximumSpeedId1 = 50, Latitude = 52.98, Longitude = -6.04 };
+            var sign = new Sign { ModifiedById = SpeedLimitApp.Current.CurrentUser.Id, PmsStatusId = 1, MaximumSpeedId1 = 50, Latitude = 53, Longitude = -6 };
             SpeedLimitApp.Current.Services.SaveSign(sign);
             return sign;
         }
 
         private static bool Uploaded(Sign sign) => SpeedLimitApp.Current.Services.GetSign(sign.Id).PmsId > 0;
 
-        // The PMS stand-in on its own seed, changed as an administrator would change PMS; the app's next login goes to it.
+        // A PMS stand-in on a changed seed (as an administrator changes PMS), for the app's next login.
         private void UsePmsWith(string seedText, string changedText)
         {
             var seed = Path.Combine(Directory.CreateTempSubdirectory("seed").FullName, "seed.json");

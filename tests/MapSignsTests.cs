@@ -125,13 +125,7 @@ namespace SpeedLimit.Tests
         // Logged in to the county (auto upload on), past Home's warning, on the Signs map with the county's three synced signs.
         private static Device SignsMap(string county)
         {
-            var device = DeviceFixture.StartApp();
-            device.Select("spinnerCounties", county);
-            device.Type("etUsername", "surveyor");
-            device.Type("etPassword", "Survey1!");
-            device.Tap("btnLogin");
-            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnSigns") != null), device.Screen());
-            device.Dialog("OK");
+            var device = DeviceFixture.LoggedIn(county);
             device.Tap("btnSigns");
             Assert.True(device.WaitFor(() => device.Map?.Markers.Count == 3), device.Screen());
             return device;

@@ -6,6 +6,8 @@ using Compass.SpeedLimit.Droid.Core.Settings.UI;
 using Compass.SpeedLimit.Droid.Utilities;
 using Xunit;
 
+using static SpeedLimit.Tests.DeviceFixture;
+
 namespace SpeedLimit.Tests
 {
     // Jobs 8 and 11: the settings screen with its file picker, the map's GPS accuracy badge, GPS off, the Bluetooth GPS.
@@ -118,18 +120,6 @@ namespace SpeedLimit.Tests
             using var device = DeviceFixture.StartApp();
             device.Bluetooth("connect", name);
             Assert.Equal(isGps, device.Events.Any(e => e.EndsWith("SERVICE_START")));
-        }
-
-        private static Device LoggedIn()
-        {
-            var device = DeviceFixture.StartApp();
-            device.Select("spinnerCounties", "Carlow CoCo");
-            device.Type("etUsername", "surveyor");
-            device.Type("etPassword", "Survey1!");
-            device.Tap("btnLogin");
-            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Screen().Contains("dialog \"Warning\"")), device.Screen());
-            device.Dialog("OK");
-            return device;
         }
 
         private static Device SignsMap()
