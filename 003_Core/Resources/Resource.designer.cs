@@ -137,7 +137,6 @@ namespace Compass.SpeedLimit.Droid
             public const int upload_sample_instruction_item = 2131296345;
             public const int view_accurancy = 2131296305;
             public const int zoomLayoutItemImageView = 2131296324;
-            public const int actionSync = upload_sample_instruction_item; // the code's other name for this item
         }
 
         public partial class Layout

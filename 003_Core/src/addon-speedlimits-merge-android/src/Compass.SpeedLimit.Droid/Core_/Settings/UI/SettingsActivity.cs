@@ -43,7 +43,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             base.OnCreateOptionsMenu(menu);
 
             Logger.Info(Tag, "OnCreateOptionsMenu()");
-            var menuItem = menu.FindItem(Resource.Id.actionSync);
+            var menuItem = menu.FindItem(Resource.Id.upload_sample_instruction_item);
             menuItem.SetVisible(false);
             
             return true;
