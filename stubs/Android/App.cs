@@ -240,27 +240,15 @@ namespace Android.App
 
     public class ProgressDialog : AlertDialog
     {
-        private readonly object _lock = new object();
-        private int _progress, _max = 100;
+        private readonly Android.Widget.ProgressBar _bar;
 
-        public ProgressDialog(Context context) : base(context) { }
+        public ProgressDialog(Context context) : base(context) { _bar = new Android.Widget.ProgressBar(context); }
 
-        public int Max
-        {
-            get { lock (_lock) return _max; }
-            set { lock (_lock) { _max = value; _progress = Math.Min(_progress, value); } }
-        }
+        public int Max { get => _bar.Max; set => _bar.Max = value; }
 
-        public int Progress
-        {
-            get { lock (_lock) return _progress; }
-            set { lock (_lock) _progress = Math.Max(0, Math.Min(value, _max)); }
-        }
+        public int Progress { get => _bar.Progress; set => _bar.Progress = value; }
 
-        public void IncrementProgressBy(int diff)
-        {
-            lock (_lock) _progress = Math.Max(0, Math.Min(_progress + diff, _max));
-        }
+        public void IncrementProgressBy(int diff) => _bar.IncrementProgressBy(diff);
     }
 
     [Flags]

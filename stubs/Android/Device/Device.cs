@@ -397,15 +397,23 @@ namespace Android.Host
         public void Select(string idName, string choice)
         {
             var spinner = Need<Spinner>(idName);
+            WaitFor(() => spinner.Enabled && RowOf(spinner, choice) >= 0, 3000);
             Act(() =>
             {
                 if (!spinner.Enabled) throw new InvalidOperationException($"'{idName}' is disabled");
-                var rows = Host.Screen.Rows(spinner.Adapter, spinner);
-                var index = int.TryParse(choice, out var i) ? i : rows.FindIndex(r => string.Equals(r, choice, StringComparison.OrdinalIgnoreCase));
-                if (index < 0) index = rows.FindIndex(r => r.StartsWith(choice, StringComparison.OrdinalIgnoreCase));
-                if (index < 0 || index >= rows.Count) throw new InvalidOperationException($"no row '{choice}' in '{idName}'");
+                var index = RowOf(spinner, choice);
+                if (index < 0) throw new InvalidOperationException($"no row '{choice}' in '{idName}'");
                 spinner.SetSelection(index);
             });
+        }
+
+        // The spinner's row by its index or text (a person waits for the list to be there).
+        private static int RowOf(Spinner spinner, string choice)
+        {
+            var rows = Host.Screen.Rows(spinner.Adapter, spinner);
+            var index = int.TryParse(choice, out var i) ? i : rows.FindIndex(r => string.Equals(r, choice, StringComparison.OrdinalIgnoreCase));
+            if (index < 0) index = rows.FindIndex(r => r.StartsWith(choice, StringComparison.OrdinalIgnoreCase));
+            return index < rows.Count ? index : -1;
         }
 
         public void Item(string listIdName, int index)
