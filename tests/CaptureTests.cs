@@ -51,7 +51,7 @@ namespace SpeedLimit.Tests
             device.Tap("btnSync");
             Assert.True(device.WaitFor(() => ((ListView)device.Find("lvPendingSigns")).Adapter.Count == 0), device.Screen());
 
-            var pms = await PmsClient();
+            var pms = await PmsFixture.PmsClient();
             var sign = (await pms.GetSpeedSigns(DateTime.UtcNow.AddHours(-1).ToString("o"))).Item2.Single(s => s.Description == description);
             Assert.Equal((52.837, -6.935), (Math.Round(sign.Latitude, 5), Math.Round(sign.Longitude, 5)));
             Assert.Equal((1, 50, 81, 2, 3, 2, 2, 7.5), (sign.PmsStatusId, sign.MaximumSpeedId1, sign.MaximumSpeedId2.Value, sign.PmsSizeId.Value,
@@ -166,12 +166,5 @@ namespace SpeedLimit.Tests
                 .Select(v => string.IsNullOrEmpty(v.Text) ? $"({v.Hint})" : v.Text).ToArray();
         });
 
-        private static async Task<PmsWebServices> PmsClient()
-        {
-            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthencticateUser("surveyor", "Survey1!");
-            var client = new Compass.SpeedLimit.Core.Services.BaseClient(AppConfig.ServiceUrl);
-            client.AddCookie("pmstoken", auth.Data.ToString());
-            return new PmsWebServices(client);
-        }
     }
 }

@@ -154,10 +154,7 @@ namespace SpeedLimit.Tests
 
         private static async Task<Tuple<IEnumerable<int>, IEnumerable<Sign>, string>> PmsSigns()
         {
-            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthencticateUser("surveyor", "Survey1!");
-            var client = new Compass.SpeedLimit.Core.Services.BaseClient(AppConfig.ServiceUrl);
-            client.AddCookie("pmstoken", auth.Data.ToString());
-            return await new PmsWebServices(client).GetSpeedSigns(DateTime.UtcNow.AddYears(-10).ToString("o"));
+            return await (await PmsFixture.PmsClient()).GetSpeedSigns(DateTime.UtcNow.AddYears(-10).ToString("o"));
         }
     }
 }

@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
+using Compass.Pms.Authentication.Services;
+using Compass.SpeedLimit.Core.Services;
 using Compass.SpeedLimit.Core;
 using Microsoft.AspNetCore.Builder;
 using Xunit;
@@ -22,6 +25,15 @@ namespace SpeedLimit.Tests
         }
 
         public void Dispose() => _server.StopAsync().GetAwaiter().GetResult();
+
+        // The core's own PMS client, logged in as surveyor to the selected county.
+        public static async Task<PmsWebServices> PmsClient()
+        {
+            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthencticateUser("surveyor", "Survey1!");
+            var client = new Compass.SpeedLimit.Core.Services.BaseClient(AppConfig.ServiceUrl);
+            client.AddCookie("pmstoken", auth.Data.ToString());
+            return new PmsWebServices(client);
+        }
     }
 
     [CollectionDefinition("Pms")]

@@ -80,7 +80,7 @@ namespace SpeedLimit.Tests
             var fromPms = core.Services.GetSigns().Where(s => s.Id != sign.Id).ToList();
             Assert.NotEmpty(fromPms);
 
-            var pms = await PmsClient();
+            var pms = await PmsFixture.PmsClient();
             var changed = fromPms[0];
             await pms.UpdateSign(new UpdateSignParameter { PmsSignId = changed.PmsId, StatusId = 1, MaxSpeedId1 = 80, Description = "changed on PMS",
                 Geometry4326 = new Geometry4326 { Type = "Point", Coordinates = new[] { changed.Longitude, changed.Latitude } }, AttachemntRequestDatas = new AttachemntRequestData[0] });
@@ -92,14 +92,6 @@ namespace SpeedLimit.Tests
             Assert.Equal("changed on PMS", core.Services.GetSign(changed.Id).Description);
             Assert.True(core.Services.GetSign(fromPms[1].Id).IsDeleted);
             Assert.Contains("DownloadSignsFromPms - Count of downloaded signs from PMS: 1", core.Log);
-        }
-
-        private static async Task<PmsWebServices> PmsClient()
-        {
-            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthencticateUser("surveyor", "Survey1!");
-            var client = new Compass.SpeedLimit.Core.Services.BaseClient(AppConfig.ServiceUrl);
-            client.AddCookie("pmstoken", auth.Data.ToString());
-            return new PmsWebServices(client);
         }
     }
 }
