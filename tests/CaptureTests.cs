@@ -165,6 +165,5 @@ namespace SpeedLimit.Tests
             return Enumerable.Range(0, adapter.Count).Select(i => (TextView)adapter.GetView(i, null, null))
                 .Select(v => string.IsNullOrEmpty(v.Text) ? $"({v.Hint})" : v.Text).ToArray();
         });
-
     }
 }
