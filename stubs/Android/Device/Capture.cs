@@ -25,11 +25,14 @@ namespace Android.Host
             if (!LocationManager.Instance.GpsEnabled) throw new InvalidOperationException("GPS is off");
             Act(() =>
             {
-                ILocationListener[] listeners;
-                lock (LocationManager.Instance.Listeners) listeners = LocationManager.Instance.Listeners.ToArray();
-                foreach (var listener in listeners)
+                foreach (var listener in LocationListeners())
                     listener.OnLocationChanged(new Location(LocationManager.GpsProvider) { Latitude = latitude, Longitude = longitude, Accuracy = accuracy });
             });
+        }
+
+        private static ILocationListener[] LocationListeners()
+        {
+            lock (LocationManager.Instance.Listeners) return LocationManager.Instance.Listeners.ToArray();
         }
 
         // A finger drags the map until the camera's target is the point (and pinches to the zoom): the touch goes down
@@ -78,26 +81,9 @@ namespace Android.Host
         // Taps the index-th visible view with that id (on the open dialog, else on the top activity).
         public void Tap(string idName, int index)
         {
-            var view = Ui(() =>
-            {
-                var found = new List<View>();
-                Collect(TopDialog is AlertDialog dialog && dialog.View != null ? dialog.View : Top?.ContentView, Inflater.IdOf(idName), found);
-                return index >= 0 && index < found.Count ? found[index] : null;
-            }) ?? throw new InvalidOperationException($"no visible view '{idName}' #{index}");
-            Act(() =>
-            {
-                if (!view.Enabled) throw new InvalidOperationException($"'{idName}' #{index} is disabled");
-                if (view is CompoundButton button) button.Checked = !button.Checked;
-                view.PerformClick();
-            });
-        }
-
-        private static void Collect(View view, int id, List<View> found)
-        {
-            if (view == null || view.Visibility != ViewStates.Visible) return;
-            if (view.Id == id) found.Add(view);
-            if (view is ViewGroup group)
-                for (var i = 0; i < group.ChildCount; i++) Collect(group.GetChildAt(i), id, found);
+            var view = Ui(() => Visible(TopDialog is AlertDialog dialog && dialog.View != null ? dialog.View : Top?.ContentView, Inflater.IdOf(idName))
+                .ElementAtOrDefault(index)) ?? throw new InvalidOperationException($"no visible view '{idName}' #{index}");
+            Click(view, $"{idName} #{index}");
         }
     }
 }

@@ -349,17 +349,15 @@ namespace Android.Host
         {
             var id = Inflater.IdOf(idName);
             var dialog = TopDialog as AlertDialog;
-            return Visible(dialog?.View, id) ?? Visible(Top?.ContentView, id);
+            return Visible(dialog?.View, id).Concat(Visible(Top?.ContentView, id)).FirstOrDefault();
         });
 
-        private static View Visible(View view, int id)
+        // The visible views with the id under the view, in layout order.
+        private static IEnumerable<View> Visible(View view, int id)
         {
-            if (view == null || view.Visibility != ViewStates.Visible) return null;
-            if (view.Id == id) return view;
-            if (view is ViewGroup group)
-                for (var i = 0; i < group.ChildCount; i++)
-                    if (Visible(group.GetChildAt(i), id) is View found) return found;
-            return null;
+            if (view == null || view.Visibility != ViewStates.Visible) return Enumerable.Empty<View>();
+            var self = view.Id == id ? new[] { view } : Enumerable.Empty<View>();
+            return view is ViewGroup group ? self.Concat(Enumerable.Range(0, group.ChildCount).SelectMany(i => Visible(group.GetChildAt(i), id))) : self;
         }
 
         private T Need<T>(string idName) where T : View =>
@@ -378,14 +376,16 @@ namespace Android.Host
                 Act(() => preference.PerformClick());
                 return;
             }
-            var view = Need<View>(idName);
-            Act(() =>
-            {
-                if (!view.Enabled) throw new InvalidOperationException($"'{idName}' is disabled");
-                if (view is CompoundButton button) button.Checked = !button.Checked;
-                view.PerformClick();
-            });
+            Click(Need<View>(idName), idName);
         }
+
+        // A finger on the view: a switch or check box toggles, then its click.
+        private void Click(View view, string name) => Act(() =>
+        {
+            if (!view.Enabled) throw new InvalidOperationException($"'{name}' is disabled");
+            if (view is CompoundButton button) button.Checked = !button.Checked;
+            view.PerformClick();
+        });
 
         public void Type(string idName, string text)
         {

@@ -54,6 +54,9 @@ namespace Android.Host
 
         internal static Dictionary<string, int> Names(string kind) => _names.TryGetValue(kind, out var names) ? names : new Dictionary<string, int>();
 
+        // The app's name of a resource id of the kind, or null.
+        internal static string NameOf(string kind, int id) => Names(kind).FirstOrDefault(p => p.Value == id).Key;
+
         private static string Unescape(string value) =>
             value.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n").Replace("\\@", "@");
 
@@ -68,7 +71,7 @@ namespace Android.Host
         // The XML file of a resource id of the kind (Layout → layout, Menu → menu, Xml → xml); the field name is the file name.
         private static XElement File(string kind, int id)
         {
-            var name = Names(kind).FirstOrDefault(p => p.Value == id).Key ?? throw new Resources.NotFoundException($"{kind} resource ID #0x{id:x}");
+            var name = NameOf(kind, id) ?? throw new Resources.NotFoundException($"{kind} resource ID #0x{id:x}");
             return XDocument.Load(Path.Combine(_folder, "Resources", kind.ToLowerInvariant(), name + ".xml")).Root;
         }
 

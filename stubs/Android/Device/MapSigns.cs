@@ -74,12 +74,12 @@ namespace Android.Host
         }
 
         // The app's drawable name of a resource id.
-        private static string DrawableName(int id) => Inflater.Names("Drawable").FirstOrDefault(p => p.Value == id).Key ?? $"0x{id:x}";
+        private static string DrawableName(int id) => Inflater.NameOf("Drawable", id) ?? $"0x{id:x}";
 
         // The size of a drawable resource: its PNG's header in the app's Resources folder (-1 when there is none).
         internal static Graphics.Point DrawableSize(int id)
         {
-            var name = Inflater.Names("Drawable").FirstOrDefault(p => p.Value == id).Key;
+            var name = Inflater.NameOf("Drawable", id);
             var file = name == null ? null : Path.Combine(Path.GetDirectoryName(Current.App.Location), "Resources", "drawable", name + ".png");
             if (file == null || !File.Exists(file)) return new Graphics.Point(-1, -1);
             var head = new byte[24];

@@ -20,9 +20,7 @@ namespace Android.Host
         {
             var manager = LocationManager.Instance;
             manager.GpsEnabled = state switch { "on" => true, "off" => false, _ => throw new ArgumentException("gps on|off") };
-            ILocationListener[] listeners;
-            lock (manager.Listeners) listeners = manager.Listeners.ToArray();
-            foreach (var listener in listeners)
+            foreach (var listener in LocationListeners())
                 if (manager.GpsEnabled) listener.OnProviderEnabled(LocationManager.GpsProvider);
                 else listener.OnProviderDisabled(LocationManager.GpsProvider);
         });
@@ -49,7 +47,7 @@ namespace Android.Host
 
         // " (background name)" of a view whose background is a drawable resource; "" otherwise.
         internal static string BackgroundName(View view) =>
-            view.Background is BitmapDrawable drawable && Inflater.Names("Drawable").FirstOrDefault(p => p.Value == drawable.ResourceId).Key is string name
+            view.Background is BitmapDrawable drawable && Inflater.NameOf("Drawable", drawable.ResourceId) is string name
                 ? $" (background {name})" : "";
     }
 }

@@ -22,7 +22,7 @@ namespace Compass.SpeedLimit.Droid.Utilities
 
         public byte[] HashUsernamePassword(string username, string password)
         {
-            return SHA256.HashData(Encoding.UTF8.GetBytes(username + password));
+            return SHA256.HashData(Encoding.UTF8.GetBytes(username + Separator + password));
         }
 
         public byte[] EncryptUsernamePassword(string username, string password)

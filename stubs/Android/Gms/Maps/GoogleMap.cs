@@ -25,7 +25,6 @@ namespace Android.Gms.Maps
         public GoogleMap()
         {
             CameraPosition = new CameraPosition(new LatLng(0, 0), MinZoomLevel, 0, 0);
-            Current = this;
         }
 
         public event EventHandler<CameraChangeEventArgs> CameraChange;
@@ -102,8 +101,6 @@ namespace Android.Gms.Maps
 
         // ---- Host side: the map's screen and what a person does on it. ----
 
-        public static GoogleMap Current { get; internal set; }
-
         public int ScreenWidth { get; set; } = 1080;
 
         public int ScreenHeight { get; set; } = 1920;
@@ -120,20 +117,6 @@ namespace Android.Gms.Maps
             MarkerClick?.Invoke(this, args);
             if (!args.Handled) AnimateCamera(CameraUpdateFactory.NewLatLng(marker.Position));
             return true;
-        }
-
-        public void TapMap(LatLng point)
-        {
-            MapClick?.Invoke(this, new MapClickEventArgs(point));
-        }
-
-        public void TapMyLocationButton()
-        {
-            if (!_myLocationEnabled) return;
-            var args = new MyLocationButtonClickEventArgs(true);
-            MyLocationButtonClick?.Invoke(this, args);
-            if (!args.Handled && MyLocation != null)
-                AnimateCamera(CameraUpdateFactory.NewLatLng(new LatLng(MyLocation.Latitude, MyLocation.Longitude)));
         }
 
         private sealed class LocationListener : Java.Lang.Object, ILocationSourceOnLocationChangedListener

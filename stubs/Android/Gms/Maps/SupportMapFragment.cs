@@ -19,11 +19,5 @@ namespace Android.Gms.Maps
             }
             uiThread.Post(_ => callback.OnMapReady(Map), null);
         }
-
-        public override void OnResume()
-        {
-            base.OnResume();
-            GoogleMap.Current = Map;
-        }
     }
 }
