@@ -39,10 +39,6 @@ namespace Android.Gms.Maps
             return With(map.CameraPosition, target, (float)zoom);
         });
 
-        // A pan by pixels on screen (what a drag does).
-        public static CameraUpdate ScrollBy(float xPixel, float yPixel) => new CameraUpdate(map =>
-            With(map.CameraPosition, map.Projection.FromScreen(map.ScreenWidth / 2.0 + xPixel, map.ScreenHeight / 2.0 + yPixel), map.CameraPosition.Zoom));
-
         public static CameraUpdate ZoomBy(float amount) =>
             new CameraUpdate(map => With(map.CameraPosition, map.CameraPosition.Target, map.CameraPosition.Zoom + amount));
 
