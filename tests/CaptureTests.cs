@@ -90,17 +90,21 @@ namespace SpeedLimit.Tests
         public void SpeedLimits_AreTheChosenStatusOnes()
         {
             using var device = NewSignScreen();
+            SetLocation(device);
             Assert.False(device.Find("SignFormDetailSpeedLimitASpinner").Enabled);
 
             device.Select("SignFormDetailStatusSpinner", "Removed");
             Assert.True(device.WaitFor(() => device.Screen().Contains("Spinner SignFormDetailSpeedLimitASpinner: (please select) (0 of 2)")), device.Screen());
             Assert.Equal(new[] { "(please select)", "50 km/h", "100 km/h" }, Rows(device, "SignFormDetailSpeedLimitASpinner"));
             Assert.Equal(Rows(device, "SignFormDetailSpeedLimitASpinner"), Rows(device, "SignFormDetailSpeedLimitBSpinner"));
+            device.Select("SignFormDetailSpeedLimitASpinner", "100 km/h");
 
             device.Select("SignFormDetailStatusSpinner", "Proposed");
             Assert.True(device.WaitFor(() => device.Screen().Contains("SignFormDetailSpeedLimitBSpinner: (please select) (0 of 4)")), device.Screen());
             Assert.Equal(new[] { "(please select)", "30 km/h", "50 km/h", "60 km/h", "80 km/h" }, Rows(device, "SignFormDetailSpeedLimitBSpinner"));
             Assert.True(device.Find("SignFormDetailSpeedLimitASpinner").Enabled);
+            device.Menu("action_upload_save");
+            Assert.Contains("toast: Please select Limit A", device.Screen());
         }
 
         [Fact]

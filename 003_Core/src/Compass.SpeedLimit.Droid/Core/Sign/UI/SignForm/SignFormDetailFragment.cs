@@ -252,6 +252,10 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             _limitBSpinner.SetSelection(_limitBSpinner.GetAdapter<StatusSpeedLimit>()
                 .IndexOf(speedLimit => speedLimit.PmsSpeedId == _currentSignDetail.SpeedLimitB));
+
+            //a limit that the new status does not have is cleared, as its spinner shows
+            if (_limitASpinner.SelectedItemPosition == 0) _currentSignDetail.SpeedLimitA = 0;
+            if (_limitBSpinner.SelectedItemPosition == 0) _currentSignDetail.SpeedLimitB = null;
         }
 
         public void SetSpeedLimitsEnable(bool enableSpeedLimits)
