@@ -14,7 +14,7 @@ using Xunit;
 
 namespace SpeedLimit.Tests
 {
-    // Job 6: a new sign captured on the device (location, details, photos), saved, and uploaded by the next sync.
+    // A new sign captured on the device (location, details, photos), saved, and uploaded by the next sync.
     [Collection("Pms")]
     public class CaptureTests
     {

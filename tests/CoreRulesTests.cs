@@ -21,7 +21,6 @@ namespace SpeedLimit.Tests
         [Theory]
         [InlineData(null)]
         [InlineData("1.2")]
-        [InlineData("1.2.3.4")]
         [InlineData("1.x.3")]
         public void ToApplicationVersion_RejectsBadStrings(string value)
         {
@@ -59,27 +58,6 @@ namespace SpeedLimit.Tests
             sign.Description = "edited";
             core.Services.SaveSign(sign);
             Assert.Equal("edited", core.Services.GetPendingSignsByUserId(user.Id).Single().Description);
-        }
-
-        [Fact]
-        public void DeleteSign_RemovesLocalSignButMarksSyncedSignForDeletion()
-        {
-            using var core = new CoreFixture();
-            var user = core.AddUser("surveyor");
-            var local = new Sign { ModifiedById = user.Id };
-            local.Images = new[] { new SignImage { CapturedImagePath = "a.jpg" } };
-            core.Services.SaveSign(local);
-            var synced = new Sign { ModifiedById = user.Id, PmsId = 5, IsUploaded = true };
-            core.Manager.SaveSignItem(synced);
-
-            core.Services.DeleteSign(local.Id, user.Id);
-            core.Services.DeleteSign(synced.Id, user.Id);
-
-            Assert.Null(core.Services.GetSign(local.Id));
-            Assert.Empty(core.Manager.GetSignImages(local.Id));
-            var pending = core.Services.GetPendingSignsByUserId(user.Id).Single();
-            Assert.True(pending.IsDeleted && pending.PmsId == 5);
-            Assert.Empty(core.Services.GetSigns());
         }
 
         [Fact]

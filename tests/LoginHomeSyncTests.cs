@@ -17,7 +17,7 @@ using static SpeedLimit.Tests.DeviceFixture;
 
 namespace SpeedLimit.Tests
 {
-    // Jobs 1-5, 9, 10 on the device: login paths, offline login, Home, sync rules, log out, About, Help.
+    // On the device: login paths, offline login, Home, sync rules, log out, About, Help.
     [Collection("Pms")]
     public class LoginHomeSyncTests : IDisposable
     {

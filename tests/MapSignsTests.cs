@@ -15,7 +15,7 @@ using Xunit;
 
 namespace SpeedLimit.Tests
 {
-    // Job 7: the county's signs on the map, opened, edited and deleted, and the next sync taking the change to PMS.
+    // The county's signs on the map, opened, edited and deleted, and the next sync taking the change to PMS.
     // Each test that changes PMS uses a county of its own (the PMS stand-in keeps one data set per county).
     [Collection("Pms")]
     public class MapSignsTests : IDisposable

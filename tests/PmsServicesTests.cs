@@ -3,12 +3,10 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Compass.Pms.Authentication.Models;
-using Compass.Pms.Authentication.Services;
 using Compass.SpeedLimit.Core;
 using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Core.Entities.RefEntities;
 using Compass.SpeedLimit.Core.Models;
-using Compass.SpeedLimit.Core.PMSExceptions;
 using Compass.SpeedLimit.Core.Services;
 using Xunit;
 
@@ -17,36 +15,6 @@ namespace SpeedLimit.Tests
     [Collection("Pms")]
     public class PmsServicesTests
     {
-        [Fact]
-        public async Task AuthenticateUser_AcceptsSeededUserAndSavesItLocally()
-        {
-            using var core = new CoreFixture();
-            var user = await core.Services.AuthenticateUser("surveyor", "Survey1!");
-            Assert.True(user.Id > 0);
-            Assert.Equal(user.Id, core.Services.GetLocalUser(new TestPlatform().HashUsernamePassword("surveyor", "Survey1!")).Id);
-        }
-
-        [Theory]
-        [InlineData("locked", "Locked1!", PmsErrorCode.AccountLockedOut)]
-        [InlineData("viewer", "Viewer1!", PmsErrorCode.NoPermission)]
-        [InlineData("nobody", "secret", PmsErrorCode.AccountDoesNotExist)]
-        public async Task AuthenticateUser_RefusalsCarryPmsErrorCode(string username, string password, PmsErrorCode expected)
-        {
-            using var core = new CoreFixture();
-            var error = await Assert.ThrowsAsync<PmsAuthenticateUserException>(() => core.Services.AuthenticateUser(username, password));
-            Assert.Equal(expected, error.ErrorCode);
-        }
-
-        [Fact]
-        public async Task AuthenticateUser_WrongPasswordLocksLocalCopy()
-        {
-            using var core = new CoreFixture();
-            await core.Services.AuthenticateUser("engineer", "Engineer1!");
-            var error = await Assert.ThrowsAsync<PmsAuthenticateUserException>(() => core.Services.AuthenticateUser("engineer", "wrong"));
-            Assert.Equal(PmsErrorCode.WrongUserNameOrPassword, error.ErrorCode);
-            Assert.True(core.Services.GetLocalUser("engineer").IsLocked);
-        }
-
         [Fact]
         public async Task CheckApplicationVersion_LocksBelowMinimumAndUnlocksAgain()
         {

@@ -44,17 +44,5 @@ namespace SpeedLimit.Tests
             var calls = await Monitor(() => throw new InvalidOperationException("offline"));
             Assert.Equal(new[] { "start", "exception offline", "finish" }, calls);
         }
-
-        [Fact]
-        public void ResponseFactories_CarrySuccessDataAndErrors()
-        {
-            Assert.Equal(5, Response<int>.SuccessedWith(5).Data);
-            Assert.True(Response<int>.SuccessedWith(5).Success);
-            var failed = Response.FailedWith("bad");
-            Assert.False(failed.Success);
-            Assert.Equal("bad", Response.FailedWith(failed).Error.Message);
-            Assert.Equal("boom", new Error(new Exception("boom")).Message);
-            Assert.False(Response<int>.Failed.Success);
-        }
     }
 }

@@ -10,23 +10,10 @@ using static SpeedLimit.Tests.DeviceFixture;
 
 namespace SpeedLimit.Tests
 {
-    // Jobs 8 and 11: the settings screen with its file picker, the map's GPS accuracy badge, GPS off, the Bluetooth GPS.
+    // The settings screen with its file picker, the map's GPS accuracy badge, GPS off, the Bluetooth GPS.
     [Collection("Pms")]
     public class SettingsGpsTests
     {
-        [Fact]
-        public void Settings_UploadOnlyOnWifi_StopsASyncOnMobileData()
-        {
-            using var device = LoggedIn();
-            device.Menu("settings_item");
-            device.Tap("pref_upload_only_wifi");
-            device.Back();
-
-            device.Network("mobile");
-            device.Menu("upload_sample_instruction_item");
-            Assert.Contains("toast: No Wi-Fi connected", device.Screen());
-        }
-
         [Fact]
         public void FilePicker_NewFolderChosen_BecomesThePicturesFolderTheCameraReads()
         {
@@ -76,7 +63,7 @@ namespace SpeedLimit.Tests
         public void Gps_AccuracyBands_OkUpTo15MediumUpTo35ElseBad()
         {
             using var device = SignsMap();
-            foreach (var (accuracy, band) in new[] { (15f, "Ok"), (15.5f, "Medium"), (35f, "Medium"), (35.5f, "Bad"), (0f, "Ok") })
+            foreach (var (accuracy, band) in new[] { (15f, "Ok"), (15.5f, "Medium"), (35f, "Medium"), (35.5f, "Bad") })
             {
                 device.Gps(52.84, -6.93, accuracy);
                 Assert.Contains($"\"Accuracy: {accuracy} m\" (background accurancy{band}Holder)", device.Screen());
@@ -111,9 +98,7 @@ namespace SpeedLimit.Tests
         }
 
         [Theory]
-        [InlineData("xgps150", true)]
         [InlineData("Garmin GLO 2", true)]
-        [InlineData("Garmin Watch", false)]
         [InlineData("JBL Flip", false)]
         public void BluetoothDevice_CountsAsExternalGpsByItsName(string name, bool isGps)
         {

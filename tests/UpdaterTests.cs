@@ -44,7 +44,10 @@ namespace SpeedLimit.Tests
         [Fact]
         public void IsLatestVersion_RethrowsWhenServerCannotBeReached()
         {
-            Assert.ThrowsAny<Exception>(() => IsLatestVersion("http://127.0.0.1:9" + LatestVersionPath));
+            using var device = DeviceFixture.StartApp();
+            AppConfig.UrlVersionChecker = "http://127.0.0.1:9" + LatestVersionPath;
+            var updater = new Updater(device.Top, device.Top.PackageName);
+            Assert.ThrowsAny<Exception>(() => updater.IsLatestVersion());
         }
     }
 }

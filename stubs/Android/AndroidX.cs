@@ -143,9 +143,7 @@ namespace AndroidX.AppCompat.App
 {
     public class ActionBar : Java.Lang.Object
     {
-        internal bool IsShowing = true;
-
-        public void Hide() => IsShowing = false;
+        public void Hide() { }
     }
 
     public class AppCompatActivity : FragmentActivity
@@ -210,16 +208,9 @@ namespace AndroidX.Preference
         public event System.EventHandler<PreferenceClickEventArgs> PreferenceClick;
 
         // A tap: a check box flips (and saves); then the click listener hears of it.
-        internal virtual void PerformClick() => PreferenceClick?.Invoke(this, new PreferenceClickEventArgs(this));
+        internal virtual void PerformClick() => PreferenceClick?.Invoke(this, new PreferenceClickEventArgs());
 
-        public class PreferenceClickEventArgs : System.EventArgs
-        {
-            public PreferenceClickEventArgs(Preference preference) { Preference = preference; }
-
-            public Preference Preference { get; }
-
-            public bool Handled { get; set; }
-        }
+        public class PreferenceClickEventArgs : System.EventArgs { }
     }
 
     // As Android's, a change of Checked is saved to the preferences under Key.

@@ -118,8 +118,6 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => Android.Host.Device.Current?.StartActivity(this, intent, requestCode, null);
 
-        public void SetResult(Result resultCode) => SetResult(resultCode, null);
-
         public void SetResult(Result resultCode, Intent data)
         {
             ResultCode = resultCode;
@@ -184,8 +182,6 @@ namespace Android.App
 
         internal View View { get; set; }
 
-        internal int IconId { get; set; }
-
         public void SetMessage(string message) => Message = message;
 
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(ButtonPositive, text, handler);
@@ -214,7 +210,7 @@ namespace Android.App
             public Builder SetTitle(int titleId) => SetTitle(_context.GetString(titleId));
             public Builder SetMessage(string message) => With(d => d.SetMessage(message));
             public Builder SetMessage(int messageId) => SetMessage(_context.GetString(messageId));
-            public Builder SetIcon(int iconId) => With(d => d.IconId = iconId);
+            public Builder SetIcon(int iconId) => this;
             public Builder SetView(View view) => With(d => d.View = view);
             public Builder SetCancelable(bool cancelable) => With(d => d.SetCancelable(cancelable));
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => With(d => d.SetButton(text, handler));
@@ -252,7 +248,7 @@ namespace Android.App
     }
 
     [Flags]
-    public enum PendingIntentFlags { UpdateCurrent = 0x8000000, Immutable = 0x4000000 }
+    public enum PendingIntentFlags { }
 
     public sealed class PendingIntent : Java.Lang.Object
     {

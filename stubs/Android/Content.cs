@@ -137,12 +137,7 @@ namespace Android.Content
         public IParcelable GetParcelableExtra(string name) => Extras?.Get(name) as IParcelable;
     }
 
-    public class DialogClickEventArgs : EventArgs
-    {
-        public DialogClickEventArgs(int which) { Which = which; }
-
-        public int Which { get; }
-    }
+    public class DialogClickEventArgs : EventArgs { }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
     {
@@ -170,7 +165,6 @@ namespace Android.Content
         ISharedPreferencesEditor PutBoolean(string key, bool value);
         ISharedPreferencesEditor PutInt(string key, int value);
         void Apply();
-        bool Commit();
     }
 
     public interface ISharedPreferencesOnSharedPreferenceChangeListener
@@ -248,12 +242,6 @@ namespace Android.Content
             public ISharedPreferencesEditor PutInt(string key, int value) { _changes[key] = value; return this; }
 
             public void Apply() => _preferences.Store(_changes);
-
-            public bool Commit()
-            {
-                _preferences.Store(_changes);
-                return true;
-            }
         }
     }
 }
@@ -269,7 +257,6 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
         public string VersionName { get; set; }
         public int VersionCode { get; set; }
     }
@@ -297,7 +284,7 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     [Flags]
-    public enum ScreenLayout { SizeSmall = 1, SizeNormal = 2, SizeLarge = 3, SizeXlarge = 4, SizeMask = 15 }
+    public enum ScreenLayout { SizeNormal = 2, SizeLarge = 3, SizeXlarge = 4, SizeMask = 15 }
 
     public class Configuration : Java.Lang.Object
     {

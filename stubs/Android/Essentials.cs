@@ -11,7 +11,7 @@ namespace Xamarin
 {
     public static class Insights
     {
-        public enum Severity { Warning, Error, Critical }
+        public enum Severity { Warning }
 
         public static void Track(string trackIdentifier, IDictionary<string, string> table = null) { }
 

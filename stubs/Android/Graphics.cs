@@ -170,7 +170,7 @@ namespace Android.Animation
         public virtual void OnAnimationEnd(Animator animation) { }
     }
 
-    public enum ValueAnimatorRepeatMode { Restart = 1, Reverse = 2 }
+    public enum ValueAnimatorRepeatMode { Restart = 1 }
 
     public class ValueAnimator : Animator
     {
@@ -189,11 +189,7 @@ namespace Android.Animation
 
         public float AnimatedFraction { get; private set; }
 
-        internal bool IsRunning { get; private set; }
-
-        internal long Duration { get; private set; }
-
-        public ValueAnimator SetDuration(long duration) { Duration = duration; return this; }
+        public ValueAnimator SetDuration(long duration) => this;
 
         public void SetInterpolator(ITimeInterpolator value) { }
 
@@ -201,13 +197,11 @@ namespace Android.Animation
 
         public override void Start()
         {
-            IsRunning = true;
             AnimatedFraction = 0;
         }
 
         public override void End()
         {
-            IsRunning = false;
             AnimatedFraction = 1;
             foreach (var listener in _updateListeners.ToArray()) listener.OnAnimationUpdate(this);
             base.End();

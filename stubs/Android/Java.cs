@@ -124,7 +124,7 @@ namespace Android.Runtime
 {
     public interface IJavaObject : IDisposable { }
 
-    public enum JniHandleOwnership { DoNotTransfer = 0, TransferLocalRef = 1, TransferGlobalRef = 2 }
+    public enum JniHandleOwnership { DoNotTransfer = 0 }
 
     [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue | AttributeTargets.Property | AttributeTargets.Field)]
     public sealed class GeneratedEnumAttribute : Attribute { }

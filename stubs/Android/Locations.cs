@@ -6,15 +6,14 @@ using Android.Runtime;
 
 namespace Android.Locations
 {
-    public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1, Available = 2 }
+    public enum Availability { OutOfService = 0, TemporarilyUnavailable = 1 }
 
-    public enum GpsEvent { Started = 1, Stopped = 2, FirstFix = 3, SatelliteStatus = 4 }
+    public enum GpsEvent { Stopped = 2 }
 
     public class Location : Java.Lang.Object
     {
-        public Location(string provider) { Provider = provider; }
+        public Location(string provider) { }
 
-        public string Provider { get; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
         public float Accuracy { get; set; }

@@ -16,9 +16,9 @@ namespace Android.Views
     [Flags]
     public enum SoftInput { StateHidden = 2, AdjustResize = 16 }
 
-    public enum SurfaceOrientation { Rotation0 = 0, Rotation90 = 1, Rotation180 = 2, Rotation270 = 3 }
+    public enum SurfaceOrientation { Rotation0 = 0, Rotation180 = 2 }
 
-    public enum MotionEventActions { Down = 0, Up = 1, Move = 2 }
+    public enum MotionEventActions { Down = 0, Up = 1 }
 
     public sealed class MotionEvent : Java.Lang.Object
     {
@@ -166,13 +166,7 @@ namespace Android.Views
 
     public class Window : Java.Lang.Object
     {
-        internal int Width = -1, Height = -1;
-
-        public void SetLayout(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
+        public void SetLayout(int width, int height) { }
     }
 
     public interface IWindowManager
@@ -199,30 +193,24 @@ namespace Android.Views.Animations
 
     public class CycleInterpolator : Java.Lang.Object, IInterpolator
     {
-        public CycleInterpolator(float cycles) { Cycles = cycles; }
-
-        internal float Cycles { get; }
+        public CycleInterpolator(float cycles) { }
     }
 
     public class Animation : Java.Lang.Object
     {
-        internal Animation(int resourceId) { ResourceId = resourceId; }
-
-        internal int ResourceId { get; }
-
         public long Duration { get; set; }
     }
 
     public static class AnimationUtils
     {
-        public static Animation LoadAnimation(Context context, int id) => new Animation(id);
+        public static Animation LoadAnimation(Context context, int id) => new Animation();
     }
 }
 
 namespace Android.Views.InputMethods
 {
     [Flags]
-    public enum HideSoftInputFlags { None = 0, ImplicitOnly = 1 }
+    public enum HideSoftInputFlags { }
 
     public class InputMethodManager : Java.Lang.Object
     {

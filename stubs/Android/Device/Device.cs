@@ -452,7 +452,7 @@ namespace Android.Host
             var which = dialog.Buttons.FirstOrDefault(b => string.Equals(b.Value.Key, button, StringComparison.OrdinalIgnoreCase)
                 || (button == "positive" && b.Key == AlertDialog.ButtonPositive) || (button == "negative" && b.Key == AlertDialog.ButtonNegative));
             if (which.Value.Key == null) throw new InvalidOperationException($"no dialog button '{button}'");
-            which.Value.Value?.Invoke(dialog, new DialogClickEventArgs(which.Key));
+            which.Value.Value?.Invoke(dialog, new DialogClickEventArgs());
             dialog.Dismiss();
         });
 

@@ -46,7 +46,6 @@ namespace Android.Host
             PackageManager.Instance.Installed.Clear();
             PackageManager.Instance.Installed[Context.AppPackageName] = new PackageInfo
             {
-                PackageName = Context.AppPackageName,
                 VersionName = (string)manifest.Attribute(A + "versionName"),
                 VersionCode = (int?)manifest.Attribute(A + "versionCode") ?? 0
             };

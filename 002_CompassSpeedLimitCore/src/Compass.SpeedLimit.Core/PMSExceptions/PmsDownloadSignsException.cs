@@ -4,10 +4,6 @@ namespace Compass.SpeedLimit.Core.PMSExceptions
 {
 	public class PmsDownloadSignsException : Exception
 	{
-		public PmsDownloadSignsException(string message) : base(message)
-		{
-		}
-
 		public PmsDownloadSignsException(string message, Exception inner) : base(message, inner)
 		{
 		}

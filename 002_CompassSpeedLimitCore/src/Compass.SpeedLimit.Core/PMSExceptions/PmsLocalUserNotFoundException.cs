@@ -7,9 +7,5 @@ namespace Compass.SpeedLimit.Core.PMSExceptions
 		public PmsLocalUserNotFoundException(string message) : base(message)
 		{
 		}
-
-		public PmsLocalUserNotFoundException(string message, Exception inner) : base(message, inner)
-		{
-		}
 	}
 }

@@ -7,9 +7,5 @@ namespace Compass.SpeedLimit.Core.PMSExceptions
 		public PmsSaveSignLocalException(string message) : base(message)
 		{
 		}
-
-		public PmsSaveSignLocalException(string message, Exception inner) : base(message, inner)
-		{
-		}
 	}
 }

@@ -7,9 +7,5 @@ namespace Compass.SpeedLimit.Core.PMSExceptions
 		public PmsSyncException(string message) : base(message)
 		{
 		}
-
-		public PmsSyncException(string message, Exception inner) : base(message, inner)
-		{
-		}
 	}
 }

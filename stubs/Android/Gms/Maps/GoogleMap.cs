@@ -14,7 +14,6 @@ namespace Android.Gms.Maps
         public const int MapTypeNone = 0;
         public const int MapTypeNormal = 1;
         public const int MapTypeSatellite = 2;
-        public const int MapTypeTerrain = 3;
         public const int MapTypeHybrid = 4;
 
         private readonly List<Marker> _markers = new List<Marker>();
@@ -47,8 +46,6 @@ namespace Android.Gms.Maps
 
         public Projection Projection => new Projection(CameraPosition, ScreenWidth, ScreenHeight, ScreenDensity);
 
-        public Location MyLocation { get; private set; }
-
         public bool MyLocationEnabled
         {
             get => _myLocationEnabled;
@@ -56,7 +53,7 @@ namespace Android.Gms.Maps
             {
                 if (value == _myLocationEnabled) return;
                 _myLocationEnabled = value;
-                if (value) _locationSource?.Activate(new LocationListener(this, _locationSource));
+                if (value) _locationSource?.Activate(new LocationListener());
                 else _locationSource?.Deactivate();
             }
         }
@@ -65,7 +62,7 @@ namespace Android.Gms.Maps
         {
             if (_myLocationEnabled) _locationSource?.Deactivate();
             _locationSource = source;
-            if (_myLocationEnabled) source?.Activate(new LocationListener(this, source));
+            if (_myLocationEnabled) source?.Activate(new LocationListener());
         }
 
         public Marker AddMarker(MarkerOptions options)
@@ -121,19 +118,7 @@ namespace Android.Gms.Maps
 
         private sealed class LocationListener : Java.Lang.Object, ILocationSourceOnLocationChangedListener
         {
-            private readonly GoogleMap _map;
-            private readonly ILocationSource _source;
-
-            public LocationListener(GoogleMap map, ILocationSource source)
-            {
-                _map = map;
-                _source = source;
-            }
-
-            public void OnLocationChanged(Location location)
-            {
-                if (_map._locationSource == _source && _map._myLocationEnabled) _map.MyLocation = location;
-            }
+            public void OnLocationChanged(Location location) { }
         }
 
         public class CameraChangeEventArgs : EventArgs
@@ -159,24 +144,8 @@ namespace Android.Gms.Maps
             public Marker Marker { get; }
         }
 
-        public class MapClickEventArgs : EventArgs
-        {
-            public MapClickEventArgs(LatLng point)
-            {
-                Point = point;
-            }
+        public class MapClickEventArgs : EventArgs { }
 
-            public LatLng Point { get; }
-        }
-
-        public class MyLocationButtonClickEventArgs : EventArgs
-        {
-            public MyLocationButtonClickEventArgs(bool handled)
-            {
-                Handled = handled;
-            }
-
-            public bool Handled { get; set; }
-        }
+        public class MyLocationButtonClickEventArgs : EventArgs { }
     }
 }

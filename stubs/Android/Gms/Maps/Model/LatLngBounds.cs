@@ -15,15 +15,6 @@ namespace Android.Gms.Maps.Model
 
         public LatLng Northeast { get; }
 
-        public LatLng Center
-        {
-            get
-            {
-                var east = Northeast.Longitude < Southwest.Longitude ? Northeast.Longitude + 360 : Northeast.Longitude;
-                return new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + east) / 2);
-            }
-        }
-
         public bool Contains(LatLng point)
         {
             if (point.Latitude < Southwest.Latitude || point.Latitude > Northeast.Latitude) return false;
