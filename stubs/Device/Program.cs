@@ -14,7 +14,7 @@ namespace DeviceConsole
     {
         private const string Commands = "tap <id> [n] | type <id> <text> | select <id> <index|text> | item <listId> <index> | menu <itemId> | "
             + "dialog <button text|positive|negative> | back | up | network off|wifi|mobile | gps on|off | bt connect|disconnect <name> | gps <lat> <lon> [accuracy] | "
-            + "map | map tap <markerId|index> | map zoom <z> | map move <lat> <lon> [zoom] | photo <path> | pick <path> | permissions deny|grant | wait <ms> | screen | quit";
+            + "map | map tap <markerId|index> | map click | map mylocation | map zoom <z> | map move <lat> <lon> [zoom] | photo <path> | pick <path> | permissions deny|grant | wait <ms> | screen | quit";
 
         public static int Main(string[] args)
         {
@@ -74,6 +74,8 @@ namespace DeviceConsole
                 case "gps": var fix = Numbers(1); device.Gps(fix[0], fix[1], fix.Length > 2 ? (float)fix[2] : 5); break;
                 case "map" when w.Length == 1: break;
                 case "map" when w[1] == "tap": device.TapMarker(Arg(2)); break;
+                case "map" when w[1] == "click": device.ClickMap(); break;
+                case "map" when w[1] == "mylocation": device.PressMyLocation(); break;
                 case "map" when w[1] == "zoom": device.Zoom(float.Parse(Arg(2), CultureInfo.InvariantCulture)); break;
                 case "map" when Arg(1) == "move": var to = Numbers(2); device.MoveMap(to[0], to[1], to.Length > 2 ? (float)to[2] : null); break;
                 case "photo": device.Photo(string.Join(" ", w, 1, w.Length - 1)); break;

@@ -1,5 +1,6 @@
 // Stand-in for the phone's map screen (the host side of the Android stand-in): what a person does on the top activity's
-// Google map stand-in (tap a marker, zoom) and what the screen shows of it (drags are in Capture.cs).
+// Google map stand-in (tap a marker or the map, press the my-location button, zoom) and what the screen shows of it
+// (drags are in Capture.cs).
 using System;
 using System.Buffers.Binary;
 using System.Globalization;
@@ -31,6 +32,15 @@ namespace Android.Host
                 ?? (int.TryParse(marker, out var i) && i >= 0 && i < visible.Count ? visible[i] : null);
             if (found == null) throw new InvalidOperationException($"no marker '{marker}'");
             map.TapMarker(found);
+        });
+
+        // A tap on the map away from its markers.
+        public void ClickMap() => Act(() => NeedMap().TapMap());
+
+        // A press of the map's my-location button.
+        public void PressMyLocation() => Act(() =>
+        {
+            if (!NeedMap().PressMyLocationButton()) throw new InvalidOperationException("no my-location button on the map");
         });
 
         // The map's zoom controls: the camera zooms to the level around its centre.

@@ -116,6 +116,20 @@ namespace Android.Gms.Maps
             return true;
         }
 
+        // A tap on the map away from its markers.
+        public void TapMap()
+        {
+            MapClick?.Invoke(this, new MapClickEventArgs());
+        }
+
+        // A press of the my-location button, which the map shows only while the my-location layer is on.
+        public bool PressMyLocationButton()
+        {
+            if (!_myLocationEnabled) return false;
+            MyLocationButtonClick?.Invoke(this, new MyLocationButtonClickEventArgs());
+            return true;
+        }
+
         private sealed class LocationListener : Java.Lang.Object, ILocationSourceOnLocationChangedListener
         {
             public void OnLocationChanged(Location location) { }
