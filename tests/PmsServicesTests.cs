@@ -7,6 +7,7 @@ using Compass.SpeedLimit.Core;
 using Compass.SpeedLimit.Core.Entities;
 using Compass.SpeedLimit.Core.Entities.RefEntities;
 using Compass.SpeedLimit.Core.Models;
+using Compass.SpeedLimit.Core.PMSExceptions;
 using Compass.SpeedLimit.Core.Services;
 using Xunit;
 
@@ -60,6 +61,10 @@ namespace SpeedLimit.Tests
             Assert.Equal("changed on PMS", core.Services.GetSign(changed.Id).Description);
             Assert.True(core.Services.GetSign(fromPms[1].Id).IsDeleted);
             Assert.Contains("DownloadSignsFromPms - Count of downloaded signs from PMS: 1", core.Log);
+
+            // PMS refusing the download (here: no token) fails the download with its message
+            var refused = await Assert.ThrowsAsync<PmsDownloadSignsException>(() => new PmsWebServices(new BaseClient(AppConfig.ServiceUrl)).GetSpeedSigns(DateTime.UtcNow.ToString("o")));
+            Assert.Equal("The pmstoken cookie is missing", refused.Message);
         }
     }
 }

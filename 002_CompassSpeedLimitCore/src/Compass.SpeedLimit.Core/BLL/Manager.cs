@@ -52,6 +52,7 @@ namespace Compass.SpeedLimit.Core.BLL
 
 		public void BeginTransaction() => _db.BeginTransaction();
 		public void CommitTransaction() => _db.Commit();
+		public void RollbackTransaction() => _db.Rollback();
 
 		public Sign GetSign(int id) => Get<Sign>(id);
 		public IEnumerable<Sign> GetSigns() => _db.Table<Sign>().Where(p => !p.IsDeleted).ToList();

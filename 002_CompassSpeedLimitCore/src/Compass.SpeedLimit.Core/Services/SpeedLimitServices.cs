@@ -518,95 +518,102 @@ namespace Compass.SpeedLimit.Core.Services
             var counter = 0;
             var totalCount = downloadedSigns.Count();
             _manager.BeginTransaction();
-
-            foreach (var sign in downloadedSigns)
+            try
             {
-                counter++;
-
-                Sign localSign;
-                // we did not store Pms.Id before firt sync with PMS 
-                if (sign.MobileSignId != null && sign.MobileSignId.Value != Guid.Empty)
+                foreach (var sign in downloadedSigns)
                 {
-                    localSign = localSigns.SingleOrDefault(p => p.MobileSignId == sign.MobileSignId);
-                    if (localSign == null)
+                    counter++;
+
+                    Sign localSign;
+                    // we did not store Pms.Id before firt sync with PMS 
+                    if (sign.MobileSignId != null && sign.MobileSignId.Value != Guid.Empty)
+                    {
+                        localSign = localSigns.SingleOrDefault(p => p.MobileSignId == sign.MobileSignId);
+                        if (localSign == null)
+                        {
+                            localSign = localSigns.SingleOrDefault(p => p.PmsId == sign.PmsId);
+                        }
+                    }
+                    // we could have this situation after syncing two phones we have sign without any ID
+                    else
                     {
                         localSign = localSigns.SingleOrDefault(p => p.PmsId == sign.PmsId);
                     }
-                }
-                // we could have this situation after syncing two phones we have sign without any ID
-                else
-                {
-                    localSign = localSigns.SingleOrDefault(p => p.PmsId == sign.PmsId);
-                }
 
-                var imagesToSave = new List<SignImage>();
-                if (localSign != null)
-                {
-                    sign.Id = localSign.Id;
-                    sign.ModifiedById = localSign.ModifiedById;
-                    if (!sign.MobileSignId.HasValue)
+                    var imagesToSave = new List<SignImage>();
+                    if (localSign != null)
                     {
-                        sign.MobileSignId = localSign.MobileSignId;
-                    }
-
-                    imagesToSave = GetSignImages(sign.Id).ToList();
-                }
-
-                _pmsLog.Debug(_tag,
-                    $"ManageUpdatedSigns - ({counter}/{totalCount}) signId = {sign.Id}; mobileSignId = {sign.MobileSignId}");
-
-                _manager.SaveSignItem(sign);
-
-                var localSignImagesPmsId = imagesToSave.Where(t => t.PmsId > 0).Select(t => t.PmsId);
-
-                var serverPmsIds = sign.Images.Select(t => t.PmsId);
-                var signsRemoved = localSignImagesPmsId.Where(t => !serverPmsIds.Contains(t)).ToList();
-
-                var existingImages = _manager.GetSignImages(sign.Id);
-                foreach (var image in existingImages.Where(id => id.PmsId > 0 && signsRemoved.Contains(id.PmsId)))
-                {
-                    _manager.DeleteImage(image.Id);
-                }
-
-                foreach (var signAttachment in sign.Images)
-                {
-                    SignImage img = null;
-
-                    if (signAttachment.MobileSignAttachmentId == Guid.Empty)
-                    {
-                        img = imagesToSave.SingleOrDefault(p =>
-                            string.Equals(p.PmsThumbnailName, signAttachment.PmsThumbnailName,
-                                StringComparison.CurrentCultureIgnoreCase));
-                    }
-                    else
-                    {
-                        img =
-                            imagesToSave.SingleOrDefault(p =>
-                                p.MobileSignAttachmentId == signAttachment.MobileSignAttachmentId);
-                    }
-
-                    if (img != null)
-                    {
-                        img.PmsThumbnailName = signAttachment.PmsThumbnailName;
-                        img.PmsId = signAttachment.PmsId;
-
-                        _manager.SaveSignImage(img);
-                    }
-                    else
-                    {
-                        var signImage = new SignImage
+                        sign.Id = localSign.Id;
+                        sign.ModifiedById = localSign.ModifiedById;
+                        if (!sign.MobileSignId.HasValue)
                         {
-                            PmsThumbnailName = signAttachment.PmsThumbnailName,
-                            PmsId = signAttachment.PmsId,
-                            MobileSignAttachmentId = signAttachment.MobileSignAttachmentId,
-                            SignId = sign.Id
-                        };
-                        _manager.SaveSignImage(signImage);
+                            sign.MobileSignId = localSign.MobileSignId;
+                        }
+
+                        imagesToSave = GetSignImages(sign.Id).ToList();
+                    }
+
+                    _pmsLog.Debug(_tag,
+                        $"ManageUpdatedSigns - ({counter}/{totalCount}) signId = {sign.Id}; mobileSignId = {sign.MobileSignId}");
+
+                    _manager.SaveSignItem(sign);
+
+                    var localSignImagesPmsId = imagesToSave.Where(t => t.PmsId > 0).Select(t => t.PmsId);
+
+                    var serverPmsIds = sign.Images.Select(t => t.PmsId);
+                    var signsRemoved = localSignImagesPmsId.Where(t => !serverPmsIds.Contains(t)).ToList();
+
+                    var existingImages = _manager.GetSignImages(sign.Id);
+                    foreach (var image in existingImages.Where(id => id.PmsId > 0 && signsRemoved.Contains(id.PmsId)))
+                    {
+                        _manager.DeleteImage(image.Id);
+                    }
+
+                    foreach (var signAttachment in sign.Images)
+                    {
+                        SignImage img = null;
+
+                        if (signAttachment.MobileSignAttachmentId == Guid.Empty)
+                        {
+                            img = imagesToSave.SingleOrDefault(p =>
+                                string.Equals(p.PmsThumbnailName, signAttachment.PmsThumbnailName,
+                                    StringComparison.CurrentCultureIgnoreCase));
+                        }
+                        else
+                        {
+                            img =
+                                imagesToSave.SingleOrDefault(p =>
+                                    p.MobileSignAttachmentId == signAttachment.MobileSignAttachmentId);
+                        }
+
+                        if (img != null)
+                        {
+                            img.PmsThumbnailName = signAttachment.PmsThumbnailName;
+                            img.PmsId = signAttachment.PmsId;
+
+                            _manager.SaveSignImage(img);
+                        }
+                        else
+                        {
+                            var signImage = new SignImage
+                            {
+                                PmsThumbnailName = signAttachment.PmsThumbnailName,
+                                PmsId = signAttachment.PmsId,
+                                MobileSignAttachmentId = signAttachment.MobileSignAttachmentId,
+                                SignId = sign.Id
+                            };
+                            _manager.SaveSignImage(signImage);
+                        }
                     }
                 }
-            }
 
-            _manager.CommitTransaction();
+                _manager.CommitTransaction();
+            }
+            catch
+            {
+                _manager.RollbackTransaction();
+                throw;
+            }
 
             _pmsLog.Info(_tag, "ManageUpdatedSigns - finished");
         }
@@ -641,99 +648,107 @@ namespace Compass.SpeedLimit.Core.Services
             _pmsLog.Debug(_tag, "DownloadMetadata - Count of downloaded Statuses: " + statusLimitsResult.Keys.Count);
 
             _manager.BeginTransaction();
-            foreach (var status in statusLimitsResult.Keys)
+            try
             {
-                var s = localStatuses.SingleOrDefault(p => p.PmsId == status.PmsId);
-                if (s != null)
+                foreach (var status in statusLimitsResult.Keys)
                 {
-                    status.Id = s.Id;
-                }
-
-                _manager.SaveStatusItem(status);
-
-                _pmsLog.Debug(_tag,
-                    $"DownloadMetadata - Count of downloaded Limits of status '{status.Name}': {statusLimitsResult[status].Length}");
-                foreach (var statusSpeedLimit in statusLimitsResult[status])
-                {
-                    var l = localStatusSpeedLimits.SingleOrDefault(p =>
-                        p.StatusId == status.PmsId && p.PmsSpeedId == statusSpeedLimit.PmsSpeedId);
-                    if (l != null)
+                    var s = localStatuses.SingleOrDefault(p => p.PmsId == status.PmsId);
+                    if (s != null)
                     {
-                        statusSpeedLimit.Id = l.Id;
+                        status.Id = s.Id;
                     }
 
-                    if (statusSpeedLimit.Id == 0)
-                        _manager.SaveStatusSpeedLimitItem(statusSpeedLimit);
+                    _manager.SaveStatusItem(status);
+
+                    _pmsLog.Debug(_tag,
+                        $"DownloadMetadata - Count of downloaded Limits of status '{status.Name}': {statusLimitsResult[status].Length}");
+                    foreach (var statusSpeedLimit in statusLimitsResult[status])
+                    {
+                        var l = localStatusSpeedLimits.SingleOrDefault(p =>
+                            p.StatusId == status.PmsId && p.PmsSpeedId == statusSpeedLimit.PmsSpeedId);
+                        if (l != null)
+                        {
+                            statusSpeedLimit.Id = l.Id;
+                        }
+
+                        if (statusSpeedLimit.Id == 0)
+                            _manager.SaveStatusSpeedLimitItem(statusSpeedLimit);
+                    }
                 }
-            }
 
-            var sizesArr = sizes as Size[] ?? sizes.ToArray();
-            var localSizes = GetSizes().ToList();
-            _pmsLog.Debug(_tag,
-                "DownloadMetadata - Count of downloaded Sizes: " + sizesArr.Count().ToString());
+                var sizesArr = sizes as Size[] ?? sizes.ToArray();
+                var localSizes = GetSizes().ToList();
+                _pmsLog.Debug(_tag,
+                    "DownloadMetadata - Count of downloaded Sizes: " + sizesArr.Count().ToString());
 
-            foreach (var size in sizesArr)
-            {
-                var s = localSizes.SingleOrDefault(p => p.PmsId == size.PmsId);
-                if (s != null)
+                foreach (var size in sizesArr)
                 {
-                    size.Id = s.Id;
+                    var s = localSizes.SingleOrDefault(p => p.PmsId == size.PmsId);
+                    if (s != null)
+                    {
+                        size.Id = s.Id;
+                    }
+
+                    _manager.SaveSizeItem(size);
                 }
 
-                _manager.SaveSizeItem(size);
-            }
+                var mountingsArr = mountings as Mounting[] ?? mountings.ToArray();
+                var localMountings = GetMountings().ToList();
+                _pmsLog.Debug(_tag,
+                    "DownloadMetadata - Count of downloaded Mountings: " + mountingsArr.Count().ToString());
 
-            var mountingsArr = mountings as Mounting[] ?? mountings.ToArray();
-            var localMountings = GetMountings().ToList();
-            _pmsLog.Debug(_tag,
-                "DownloadMetadata - Count of downloaded Mountings: " + mountingsArr.Count().ToString());
-
-            foreach (var mounting in mountingsArr)
-            {
-                var m = localMountings.SingleOrDefault(p => p.PmsId == mounting.PmsId);
-                if (m != null)
+                foreach (var mounting in mountingsArr)
                 {
-                    mounting.Id = m.Id;
+                    var m = localMountings.SingleOrDefault(p => p.PmsId == mounting.PmsId);
+                    if (m != null)
+                    {
+                        mounting.Id = m.Id;
+                    }
+
+                    _manager.SaveMountingItem(mounting);
                 }
 
-                _manager.SaveMountingItem(mounting);
-            }
+                var maintenanceIssueArr = maintenanceIssues as MaintenanceIssue[] ?? maintenanceIssues.ToArray();
+                var localMaintenanceIssues = GetMaintenanceIssues().ToList();
+                _pmsLog.Debug(_tag,
+                    "DownloadMetadata - Count of downloaded Maintenance Issues: " + maintenanceIssueArr.Count().ToString());
 
-            var maintenanceIssueArr = maintenanceIssues as MaintenanceIssue[] ?? maintenanceIssues.ToArray();
-            var localMaintenanceIssues = GetMaintenanceIssues().ToList();
-            _pmsLog.Debug(_tag,
-                "DownloadMetadata - Count of downloaded Maintenance Issues: " + maintenanceIssueArr.Count().ToString());
-
-            foreach (var maintenanceIssue in maintenanceIssueArr)
-            {
-                var m = localMaintenanceIssues.SingleOrDefault(p => p.PmsId == maintenanceIssue.PmsId);
-                if (m != null)
+                foreach (var maintenanceIssue in maintenanceIssueArr)
                 {
-                    maintenanceIssue.Id = m.Id;
+                    var m = localMaintenanceIssues.SingleOrDefault(p => p.PmsId == maintenanceIssue.PmsId);
+                    if (m != null)
+                    {
+                        maintenanceIssue.Id = m.Id;
+                    }
+
+                    _manager.SaveMaintenanceIssueItem(maintenanceIssue);
                 }
 
-                _manager.SaveMaintenanceIssueItem(maintenanceIssue);
-            }
+                var maintenancePrioritiesArr = maintenancePriorities as MaintenancePriority[] ??
+                                               maintenancePriorities.ToArray();
+                var localMaintenancePriorities = GetMaintenancePriorities().ToList();
+                _pmsLog.Debug(_tag,
+                    "DownloadMetadata - Count of downloaded Maintenance Priorities: " +
+                    maintenancePrioritiesArr.Count().ToString());
 
-            var maintenancePrioritiesArr = maintenancePriorities as MaintenancePriority[] ??
-                                           maintenancePriorities.ToArray();
-            var localMaintenancePriorities = GetMaintenancePriorities().ToList();
-            _pmsLog.Debug(_tag,
-                "DownloadMetadata - Count of downloaded Maintenance Priorities: " +
-                maintenancePrioritiesArr.Count().ToString());
-
-            foreach (var maintenancePriority in maintenancePrioritiesArr)
-            {
-                var m = localMaintenancePriorities.SingleOrDefault(p => p.PmsId == maintenancePriority.PmsId);
-                if (m != null)
+                foreach (var maintenancePriority in maintenancePrioritiesArr)
                 {
-                    maintenancePriority.Id = m.Id;
+                    var m = localMaintenancePriorities.SingleOrDefault(p => p.PmsId == maintenancePriority.PmsId);
+                    if (m != null)
+                    {
+                        maintenancePriority.Id = m.Id;
+                    }
+
+                    _manager.SaveMaintenancePriorityItem(maintenancePriority);
                 }
 
-                _manager.SaveMaintenancePriorityItem(maintenancePriority);
+                _manager.CommitTransaction();
             }
-
-            _manager.CommitTransaction();
+            catch
+            {
+                _manager.RollbackTransaction();
+                throw;
+            }
 
             return true;
         }

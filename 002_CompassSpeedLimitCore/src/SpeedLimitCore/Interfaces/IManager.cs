@@ -8,6 +8,7 @@ namespace Compass.SpeedLimit.Core.Interfaces
     {
         void BeginTransaction();
         void CommitTransaction();
+        void RollbackTransaction();
 
         Sign GetSign(int id);
         IEnumerable<Sign> GetSigns();

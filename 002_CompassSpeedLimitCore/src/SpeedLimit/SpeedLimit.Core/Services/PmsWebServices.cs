@@ -5,6 +5,7 @@ using Compass.SpeedLimit.Core.Entities.RefEntities;
 using SimpleResponse = Compass.SpeedLimit.Core.Models.SimpleResponse;
 using Compass.SpeedLimit.Core.Interfaces;
 using Compass.SpeedLimit.Core.Models;
+using Compass.SpeedLimit.Core.PMSExceptions;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -180,6 +181,8 @@ namespace Compass.SpeedLimit.Core.Services
 		public async Task<Tuple<IEnumerable<int>, IEnumerable<Sign>, string>> GetSpeedSigns(string lastSyncDateTimeUtcIso)
 		{
 			var speedSignsData = await _client.Get<DownloadSignResponse>(string.Format(AppConfig.UrlGetSpeedSigns, lastSyncDateTimeUtcIso));
+			if (speedSignsData?.Success != true || speedSignsData.Data == null)
+				throw new PmsDownloadSignsException(speedSignsData?.ErrorMessage ?? "Download Signs Failed", null);
 			var downloadedSigns = new List<Sign>();
 			foreach (var updatedSign in speedSignsData.Data.UpdatedSignsResponseDatas)
 			{
