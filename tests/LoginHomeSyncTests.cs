@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using Android.Host;
 using Android.Widget;
 using Compass.SpeedLimit.Core;
@@ -67,6 +70,18 @@ namespace SpeedLimit.Tests
             device.Dialog("OK");
             Assert.True(device.WaitFor(() => device.Top == null));
             Assert.Equal(AppConfig.GooglePlayStoreUrl, device.Outside.Single().Data.ToString());
+        }
+
+        [Fact]
+        public void Login_AutoSyncNotOnlyOnWifi_SyncsOnWifiBeforeHome()
+        {
+            using var device = LoggedIn();
+            Reopen(device);
+            LogOut(device);
+            LogIn(device, "surveyor", "Survey1!");
+            Assert.True(device.WaitFor(() => device.Top is HomeActivity && device.Find("btnSync") != null), device.Screen());
+            using var log = new StreamReader(new FileStream(Path.Combine(device.DataFolder, "logcat.txt"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+            Assert.Equal(2, Regex.Matches(log.ReadToEnd(), @"Sync\(\) UserId: \d+ Background: False").Count);
         }
 
         [Fact]
@@ -161,6 +176,30 @@ namespace SpeedLimit.Tests
             device.Network("wifi");
             Reopen(device);
             Assert.True(device.WaitFor(() => Uploaded(sign) && device.Find("btnSync") != null));
+        }
+
+        [Fact]
+        public void Sync_ScreenLeftWhileSyncing_LaterSyncsStillRun()
+        {
+            using var device = LoggedIn("Wicklow CoCo");
+            var sign = NewSign();
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            AppConfig.BaseServiceUrl = $"http://{silent.LocalEndpoint}/{{0}}/";
+            device.Tap("btnCaptureData");
+            device.Tap("location_button");
+            device.Back();
+            AppConfig.BaseServiceUrl = _pmsUrl;
+            silent.Stop();
+            device.Back();
+            device.Dialog("Yes");
+
+            // Home's own sync on resume, else a tap on Sync once that screen's sync has ended
+            Assert.True(Enumerable.Range(0, 20).Any(_ =>
+            {
+                if (device.Find("btnSync") != null) device.Tap("btnSync");
+                return device.WaitFor(() => Uploaded(sign), 500);
+            }), device.Screen());
         }
 
         [Fact]

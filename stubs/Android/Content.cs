@@ -107,6 +107,9 @@ namespace Android.Content
 
         public string Action { get; set; }
 
+        // The app a service intent is meant for (an intent with neither it nor a class is implicit).
+        public string Package { get; private set; }
+
         public Android.Net.Uri Data { get; private set; }
 
         public ActivityFlags Flags { get; private set; }
@@ -114,6 +117,8 @@ namespace Android.Content
         public Bundle Extras { get; private set; }
 
         public Intent SetAction(string action) { Action = action; return this; }
+
+        public Intent SetPackage(string packageName) { Package = packageName; return this; }
 
         public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 
@@ -157,6 +162,7 @@ namespace Android.Content
         int GetInt(string key, int defValue);
         ISharedPreferencesEditor Edit();
         void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
+        void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener);
     }
 
     public interface ISharedPreferencesEditor
@@ -207,6 +213,11 @@ namespace Android.Content
         public void RegisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener)
         {
             lock (_listeners) if (!_listeners.Contains(listener)) _listeners.Add(listener);
+        }
+
+        public void UnregisterOnSharedPreferenceChangeListener(ISharedPreferencesOnSharedPreferenceChangeListener listener)
+        {
+            lock (_listeners) _listeners.Remove(listener);
         }
 
         private void Store(Dictionary<string, object> changes)

@@ -18,7 +18,7 @@ namespace Android.Views
 
     public enum SurfaceOrientation { Rotation0 = 0, Rotation180 = 2 }
 
-    public enum MotionEventActions { Down = 0, Up = 1 }
+    public enum MotionEventActions { Down = 0, Up = 1, Cancel = 3 }
 
     public sealed class MotionEvent : Java.Lang.Object
     {

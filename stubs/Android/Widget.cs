@@ -163,6 +163,9 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
+        // A spinner's open list; its rows are the item views unless an adapter says otherwise.
+        public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
+
         public void NotifyDataSetChanged() { }
 
         public void NotifyDataSetInvalidated() { }

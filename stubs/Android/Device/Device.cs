@@ -226,7 +226,10 @@ namespace Android.Host
             else if (wasTop) Resume(Top);
         });
 
-        internal void StartService(Intent service) => Event($"service started: {service.ComponentType?.Name ?? service.Action}");
+        // As Android 5 and later: a service is started only by an explicit intent.
+        internal void StartService(Intent service) => Event(service.ComponentType == null && service.Package == null
+            ? throw new Java.Lang.IllegalArgumentException("Service Intent must be explicit: " + service.Action)
+            : $"service started: {service.ComponentType?.Name ?? service.Action}");
 
         internal void RequestPermissions(Fragment fragment, string[] permissions, int requestCode) => Post(() =>
         {

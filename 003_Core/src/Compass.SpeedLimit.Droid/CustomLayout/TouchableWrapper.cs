@@ -26,6 +26,7 @@ namespace Compass.SpeedLimit.Droid.CustomLayout
                     IsTouched = true;
                     break;
                 case MotionEventActions.Up:
+                case MotionEventActions.Cancel:
                     IsTouched = false;
                     DragListener?.Invoke();
                     break;

@@ -8,16 +8,18 @@ using Compass.SpeedLimit.Core.Interfaces;
 namespace Compass.SpeedLimit.Droid.Utilities
 {
     /// <summary>
-    /// Hashes the credentials for the local login and encrypts them (AES, key derived from the app's package) for the sync
+    /// Hashes the credentials for the local login and encrypts them (AES, with a random key of this run of the app) for the sync
     /// </summary>
     public class PmsCryptographyServices : IPmsCryptographyServicesPcl
     {
         private const char Separator = '\0';
+        // The encrypted credentials are kept only in memory (the user's EncryptedUsernamePassword), so the key is too
+        private static readonly byte[] RunKey = RandomNumberGenerator.GetBytes(32);
         private readonly byte[] _key;
 
         public PmsCryptographyServices(Context context)
         {
-            _key = SHA256.HashData(Encoding.UTF8.GetBytes("Compass.SpeedLimit.Droid:" + context.PackageName));
+            _key = RunKey;
         }
 
         public byte[] HashUsernamePassword(string username, string password)

@@ -75,7 +75,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                     var sdkVersion = (int)Build.VERSION.SdkInt;
                     var backgroundDrawable = sdkVersion >= (int)BuildVersionCodes.Lollipop ? Resource.Drawable.image_login_5 : Resource.Drawable.image_login_5;
 
-                    if (sdkVersion < (int)BuildVersionCodes.JellyBean)
+                    if (sdkVersion < (int)BuildVersionCodes.Lollipop)
                         FindViewById(Resource.Id.text_label_version).SetBackgroundResource(backgroundDrawable);
                     else
                         FindViewById(Resource.Id.text_label_version).Background = Resources.GetDrawable(backgroundDrawable, Theme);

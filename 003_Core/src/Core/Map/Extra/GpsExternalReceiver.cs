@@ -58,6 +58,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
         {
             var startGPSServiceIntent = new Intent("googoo.android.btgps.action.SERVICE_START");
             startGPSServiceIntent.SetAction("googoo.android.btgps.action.SERVICE_START");
+            startGPSServiceIntent.SetPackage("googoo.android.btgps");
             context.StartService(startGPSServiceIntent);
         }
 
@@ -65,6 +66,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
         {
             var gpsService = new Intent("googoo.android.btgps.action.SERVICE_STOP");
             gpsService.SetAction("googoo.android.btgps.action.SERVICE_STOP");
+            gpsService.SetPackage("googoo.android.btgps");
             context.StartService(gpsService);
         }
 

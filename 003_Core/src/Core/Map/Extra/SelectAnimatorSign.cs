@@ -34,6 +34,8 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
             if(marker.Id==_marker?.Id)
                 return;
 
+            // puts the marker animated until now back in its place
+            _valueAnimator.End();
             _marker = marker;
             _map = map;
             _from = new LatLng(marker.Position.Latitude, marker.Position.Longitude);

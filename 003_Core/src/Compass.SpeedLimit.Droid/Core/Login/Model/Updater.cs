@@ -33,11 +33,12 @@ namespace Compass.SpeedLimit.Droid.Core.Login.Model
         /// </summary>
         public bool IsLatestVersion()
         {
+            Java.Net.HttpURLConnection connection = null;
             try
             {
                 // Send request and get version
                 var url = new Java.Net.URL(AppConfig.UrlVersionChecker);
-                var connection = (Java.Net.HttpURLConnection)url.OpenConnection();
+                connection = (Java.Net.HttpURLConnection)url.OpenConnection();
                 connection.RequestMethod = "GET";
                 connection.DoOutput = true;
                 connection.Connect();
@@ -66,8 +67,6 @@ namespace Compass.SpeedLimit.Droid.Core.Login.Model
                     }
                 }
 
-                connection.Disconnect();
-
                 // Compare versions and output result
                 return int.Parse(version) <= CurrentVersion;
             }
@@ -75,6 +74,10 @@ namespace Compass.SpeedLimit.Droid.Core.Login.Model
             {
                 SpeedLimitApp.Current.PmsLog.Error("IsLatestVersion", $"Error downloading updated package. {ex.Message}");
                 throw;
+            }
+            finally
+            {
+                connection?.Disconnect();
             }
         }
     }

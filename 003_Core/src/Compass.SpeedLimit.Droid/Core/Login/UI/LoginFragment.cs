@@ -60,7 +60,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         {
             if (requestCode == PermissionRequestId)
             {
-                if (grantResults.Count(g => g != Permission.Granted) == 0)
+                if (grantResults.Length > 0 && grantResults.Count(g => g != Permission.Granted) == 0)
                 {
                     ProceedToAuthentication();
                 }
@@ -202,7 +202,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                         return;
                     }
 
-                    if (!isUploadOnWifi && !isWifiConnected)
+                    if (!isUploadOnWifi)
                     {
                         _basePresenterImpl.Sync(user, false, GetAppVersionName());
                         return;
@@ -400,7 +400,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
             loginInfoAttributes.Add("LocalAuth", _countySelected);
             AppCenterEventUtil.AddEvent(messageType, loginInfoAttributes);
 
-            Task.Run(async () =>
+            Activity.RunOnUiThread(async () =>
             {
                 var notGratedPermissions = await AndroidUtils.GetNotGratedPermissions();
                 if (notGratedPermissions.Count > 0)

@@ -190,10 +190,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             _googleMap.SetLocationSource(new GpsSource(Activity, _logger));
 
-            _googleMap.MyLocationButtonClick += (sender, args) =>
-            {
-                GoToCurrentOrLastPositon();
-            };
+            _googleMap.MyLocationButtonClick += _googleMap_MyLocationButtonClick;
 
             _googleMap.MapClick += _googleMap_MapClick;
 
@@ -234,6 +231,11 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
                 PreferencesUtils.PutInt(MapTypePreferencesKey, mapType);
             };
             popup.Show();
+        }
+
+        private void _googleMap_MyLocationButtonClick(object sender, GoogleMap.MyLocationButtonClickEventArgs e)
+        {
+            GoToCurrentOrLastPositon();
         }
 
         private void _googleMap_MapClick(object sender, GoogleMap.MapClickEventArgs e)
@@ -291,13 +293,14 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         {
             base.OnDestroyView();
 
+            // no map when the view goes before the map's callback has run
+            if (_googleMap == null) return;
+
             _googleMap.Clear();
 
             _googleMap.CameraChange -= _googleMap_CameraChange;
-            _googleMap.MyLocationButtonClick -= (sender, args) =>
-            {
-                GoToCurrentOrLastPositon();
-            };
+            _googleMap.MyLocationButtonClick -= _googleMap_MyLocationButtonClick;
+            _googleMap.MarkerClick -= _googleMap_MarkerClick;
             _googleMap.MapClick -= _googleMap_MapClick;
             _mapTypeButton.Click -= _mapTypeButtonClicked;
 

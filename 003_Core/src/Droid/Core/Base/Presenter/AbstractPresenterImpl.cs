@@ -4,7 +4,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Presenter
 {
     public abstract class AbstractPresenterImpl : IAbstractPresenter
     {
-        private bool IsLeft = false;
+        protected bool IsLeft = false;
 
         public virtual void OnInit()
         {

@@ -45,6 +45,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Presenter
 
                     if (!versionInfo.IsValid)
                     {
+                        Callback(() => _baseView.OnSyncFailed("The application has a new version."));
                         Callback(() => _baseView.ApplicationUpdateRequest());
                         return;
                     }
@@ -52,7 +53,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Presenter
                     if ((DateTime.UtcNow - versionInfo.LastVersionCkeckUtc).TotalDays >= AppConfig.OfflineLimitDays)
                     {
                         Callback(() => _baseView.OnSyncFailed("The application has been offline for a long period of time. Please login online."));
-                        _baseView.SyncAuthenticationFailed();
+                        Callback(() => _baseView.SyncAuthenticationFailed());
                         return;
                     }
 
@@ -99,6 +100,10 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Presenter
                     SyncFail(e, "Do Sync failed", "Synchronisation failed - try again");
                 }
             });
+
+            // A view that has left drops the finish or fail callback, so the sync state is cleared here
+            if (IsLeft)
+                BaseActivity.IsSynchronizing = false;
         }
 
         private void SyncFail(Exception exception, string insightsMessage, string failText)

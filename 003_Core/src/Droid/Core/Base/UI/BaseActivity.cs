@@ -41,7 +41,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.UI
         private IBasePresenter _basePresenter;
         private CustomProgressBar _syncProgressBar;
 
-        protected static bool IsSynchronizing;
+        protected internal static bool IsSynchronizing;
         private IMenuItem _uploadMenuItem;
         protected bool IsTablet;
 
@@ -155,7 +155,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.UI
                         if (progress > lastProgress)
                         {
                             lastProgress = progress;
-                            _syncProgressBar.IncrementProgressBy(progress);
+                            _syncProgressBar.Progress = progress;
                         }
 
                         maxProgress = maxProgress + 0.00001;

@@ -74,6 +74,20 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Adapters
             return view;
         }
 
+        // The drop-down shows the same rows: the hint first, then the data
+        public override View GetDropDownView(int position, View convertView, ViewGroup parent)
+        {
+            return GetView(position, convertView, parent);
+        }
+
+        public override int Count
+        {
+            get
+            {
+                return base.Count + 1; // One for the hint row
+            }
+        }
+
         public T this[int position] { get { return _data.ElementAt(position); } }
     }
 }

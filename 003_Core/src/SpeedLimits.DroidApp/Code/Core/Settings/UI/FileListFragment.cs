@@ -24,7 +24,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 
         public FilePickerMode Mode { get; set; }
 
-        public string CurrentFolder => directory.FullName;
+        public string CurrentFolder => directory?.FullName;
 
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -175,7 +175,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             }
             catch (Exception exc)
             {
-                _logger.Error(Fragrement_Tag, "Couldn't access the directory " + directory?.FullName + "; " + exc);
+                _logger.Error(Fragrement_Tag, "Couldn't access the directory " + targetDirectory + "; " + exc);
                 Toast.MakeText(Activity, "Problem retrieving contents of " + targetDirectory, ToastLength.Long).Show();
                 return;
             }
@@ -192,7 +192,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
         public void UpOneLevel()
         {
             _logger.Info(Fragrement_Tag, "UpOneLevel()");
-            var parent = directory.Parent;
+            var parent = directory?.Parent;
 
             if (parent != null && !string.IsNullOrWhiteSpace(parent.FullName)) //null if no parent.
                 RefreshFilesList(parent.FullName);

@@ -158,7 +158,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
                     if (data != null && data.Length > 0)
                     {
-                        FileStream fs = new FileStream(System.IO.Path.Combine(_thumbnailsFolderPath, signImage.PmsThumbnailName), FileMode.Create, FileAccess.Write);
+                        using FileStream fs = new FileStream(System.IO.Path.Combine(_thumbnailsFolderPath, signImage.PmsThumbnailName), FileMode.Create, FileAccess.Write);
                         fs.Write(data, 0, data.Length);
                         fs.Close();
                     }

@@ -74,6 +74,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             PreferencesUtils.PutBoolean("pref_upload_only_wifi", uploadOnlyWifiPref.Checked);
             PreferencesUtils.PutBoolean("pref_clustering", clusteringPref.Checked);
             PreferencesUtils.PutString("pref_pictures_folder", picturesFolderPath);
+            Activity.GetSharedPreferences(SpeedLimitApp.Current.CurrentPreferenceFileName, FileCreationMode.Private).UnregisterOnSharedPreferenceChangeListener(this);
 
             base.OnDestroy();
         }
