@@ -9,15 +9,19 @@ namespace SpeedLimit.Tests
 {
     public class ResponsesTests
     {
-        private static async Task<List<string>> Monitor(Func<Task<Response<string>>> request)
+        // successAsTask: through the overload that takes an input and the success callback as a task
+        private static async Task<List<string>> Monitor(Func<Task<Response<string>>> request, bool successAsTask = false)
         {
             var calls = new List<string>();
             var finished = new TaskCompletionSource();
-            TaskMonitor.Build()
+            var monitor = TaskMonitor.Build()
                 .WhenStarted(() => calls.Add("start"))
                 .WhenException(e => calls.Add("exception " + e.Message))
-                .WhenFinished(() => { calls.Add("finish"); finished.SetResult(); })
-                .ExecuteTaskAsync(request, data => calls.Add("success " + data), response => calls.Add("failure " + response.Error.Message));
+                .WhenFinished(() => { calls.Add("finish"); finished.SetResult(); });
+            if (successAsTask)
+                monitor.ExecuteTaskAsync("id", _ => request(), Task.FromResult<Action<string>>(data => calls.Add("success " + data)), response => calls.Add("failure " + response.Error.Message));
+            else
+                monitor.ExecuteTaskAsync(request, data => calls.Add("success " + data), response => calls.Add("failure " + response.Error.Message));
             await finished.Task.WaitAsync(TimeSpan.FromSeconds(10));
             return calls;
         }
@@ -43,6 +47,13 @@ namespace SpeedLimit.Tests
         {
             var calls = await Monitor(() => throw new InvalidOperationException("offline"));
             Assert.Equal(new[] { "start", "exception offline", "finish" }, calls);
+        }
+
+        [Fact]
+        public async Task TaskMonitor_SuccessCallbackAsTask_GetsTheDataAndExceptionsReachTheHook()
+        {
+            Assert.Equal(new[] { "start", "success sign", "finish" }, await Monitor(() => Task.FromResult(Response<string>.SuccessedWith("sign")), true));
+            Assert.Equal(new[] { "start", "exception offline", "finish" }, await Monitor(() => throw new InvalidOperationException("offline"), true));
         }
     }
 }

@@ -117,12 +117,15 @@ public class TaskMonitor{
             
             var response = await request.Invoke(input);
             
+            if (response.Success && onSuccess != null)
+                (await onSuccess)?.Invoke(response.Data);
+
             if (!response.Success && onFailure!= null)
                 onFailure?.Invoke(response);
 
             }
-            catch{
-                return;
+            catch (Exception error){
+             this._exceptionAction?.Invoke(error);
             }
             finally{
                 this._finsihAction?.Invoke();
