@@ -14,12 +14,10 @@ namespace Compass.SpeedLimit.Droid.Utilities
     {
         private const char Separator = '\0';
         // The encrypted credentials are kept only in memory (the user's EncryptedUsernamePassword), so the key is too
-        private static readonly byte[] RunKey = RandomNumberGenerator.GetBytes(32);
-        private readonly byte[] _key;
+        private static readonly byte[] _key = RandomNumberGenerator.GetBytes(32);
 
         public PmsCryptographyServices(Context context)
         {
-            _key = RunKey;
         }
 
         public byte[] HashUsernamePassword(string username, string password)
