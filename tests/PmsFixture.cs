@@ -29,7 +29,7 @@ namespace SpeedLimit.Tests
         // The core's own PMS client, logged in as surveyor to the selected county.
         public static async Task<PmsWebServices> PmsClient()
         {
-            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthencticateUser("surveyor", "Survey1!");
+            var auth = await new PmsAuthenticationServices(AppConfig.ServiceUrl).AuthenticateUser("surveyor", "Survey1!");
             var client = new Compass.SpeedLimit.Core.Services.BaseClient(AppConfig.ServiceUrl);
             client.AddCookie("pmstoken", auth.Data.ToString());
             return new PmsWebServices(client);

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Compass.Pms.Authentication.Interfaces
 {
-    public interface IPmsAuthenticationServicves
+    public interface IPmsAuthenticationServices
     {
         /// <summary>
         /// Authenticates the user with the provided username and password against
@@ -13,6 +13,6 @@ namespace Compass.Pms.Authentication.Interfaces
         /// <param name="password">Password of the user</param>
         /// <returns>Returns successhful response if the username and password were validated 
         /// and the user has the correct permissions, otherwise returns an unsuccessful response.</returns>
-        Task<AuthenticateUserResponse> AuthencticateUser(string username, string password);
+        Task<AuthenticateUserResponse> AuthenticateUser(string username, string password);
     }
 }

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 
 namespace Compass.Pms.Authentication.Services
 {
-    public class PmsAuthenticationServices : IPmsAuthenticationServicves
+    public class PmsAuthenticationServices : IPmsAuthenticationServices
     {
         private BaseClient _client;
         private static string _urlAuthenticateUser = "WebServices/authorization/authenticate";
@@ -20,7 +20,7 @@ namespace Compass.Pms.Authentication.Services
             _client = new BaseClient(baseUrl);
         }
 
-        public async Task<AuthenticateUserResponse> AuthencticateUser(string username, string password)
+        public async Task<AuthenticateUserResponse> AuthenticateUser(string username, string password)
         {
             if (string.IsNullOrWhiteSpace(username))
             {

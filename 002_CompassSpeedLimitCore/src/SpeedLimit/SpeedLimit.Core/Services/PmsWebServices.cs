@@ -39,7 +39,7 @@ namespace Compass.SpeedLimit.Core.Services
 		public async Task<AuthenticateUserResponse> AuthenticateUser(string username, string password)
 		{
 			var authenticationService = new PmsAuthenticationServices(AppConfig.ServiceUrl);
-			var authData = await authenticationService.AuthencticateUser(username, password);
+			var authData = await authenticationService.AuthenticateUser(username, password);
 			return authData;
 		}
 
