@@ -18,9 +18,9 @@ namespace Compass.Pms.Authentication.Helpers
                 throw new ArgumentException("Application Version string cannot be null!");
             }
 
-            string[] temp = value?.Split('.');
+            string[] parts = value.Split('.');
 
-            if (temp == null || temp.Length != 3)
+            if (parts.Length != 3)
             {
                 throw new ArgumentException("Application Version string '" + value + "' is not valid.");
             }
@@ -28,20 +28,19 @@ namespace Compass.Pms.Authentication.Helpers
             int[] number = new int[3];
             int counter = 0;
 
-            foreach (var item in temp)
+            foreach (var item in parts)
             {
-                int temp2;
-                if (!int.TryParse(item, out temp2))
+                int parsed;
+                if (!int.TryParse(item, out parsed))
                 {
                     throw new ArgumentException("Application Version string is not valid. '" + item + "' is not a valid number.");
                 }
 
-                number[counter] = temp2;
+                number[counter] = parsed;
                 counter++;
             }
 
-            ApplicationVersion version = new ApplicationVersion(number[0], number[1], number[2]);
-            return version;
+            return new ApplicationVersion(number[0], number[1], number[2]);
         }
     }
 }

@@ -64,8 +64,7 @@ namespace Compass.Pms.Authentication.Services
             var webResponse = await _client.GetAsync(url);
             webResponse.EnsureSuccessStatusCode();
 
-            var response = JsonConvert.DeserializeObject<T>(await webResponse.Content.ReadAsStringAsync());
-            return response;
+            return JsonConvert.DeserializeObject<T>(await webResponse.Content.ReadAsStringAsync());
         }
 
         public async Task<T> Post<T, TU>(string url, TU data)
@@ -91,10 +90,8 @@ namespace Compass.Pms.Authentication.Services
                     throw new Exception(webResponse.ToString());
                 }
 
-                var response = JsonConvert.DeserializeObject<T>
+                return JsonConvert.DeserializeObject<T>
                     (await webResponse.Content.ReadAsStringAsync());
-
-                return response;
             }
             catch (Exception)
             {
