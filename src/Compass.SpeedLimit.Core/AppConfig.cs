@@ -31,7 +31,7 @@ namespace Compass.SpeedLimit.Core
         public static string UrlGetSizes = "WebServices/Speed/Sign/size";
         public static string UrlGetMountings = "WebServices/Sign/mounting";
         public static string UrlGetMaintenanceIssues = "WebServices/Sign/maintenanceIssue";
-        public static string UrlGetMaintenancePrioritis = "WebServices/Sign/maintenancePriority";
+        public static string UrlGetMaintenancePriorities = "WebServices/Sign/maintenancePriority";
         public static string UrlGetSpeedSign = "";
         public static string UrlGetSpeedSigns = "WebServices/Speed/Sign/download?lastCheckedDateTimeUtc={0}";
         public static string UrlVersionChecker = "http://www.vendor.example/download/MapRoad/SpeedLimitsApp/latestVersion";

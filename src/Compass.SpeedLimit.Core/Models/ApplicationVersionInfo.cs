@@ -6,12 +6,12 @@ namespace Compass.SpeedLimit.Core.Models
 	{
 		public bool IsValid { get; }
 		public string Description { get; set; }
-		public DateTime LastVersionCkeckUtc { get; set; }
-		public ApplicationVersionInfo(bool isValid, string lastLoginOnlineUtc, string description = null)
+		public DateTime LastVersionCheckUtc { get; set; }
+		public ApplicationVersionInfo(bool isValid, string lastVersionCheckUtc, string description = null)
 		{
 			this.IsValid = isValid;
 			this.Description = description;
-			this.LastVersionCkeckUtc = System.DateTime.Parse(lastLoginOnlineUtc);
+			this.LastVersionCheckUtc = System.DateTime.Parse(lastVersionCheckUtc);
 		}
 	}
 }

@@ -21,6 +21,6 @@ namespace Compass.SpeedLimit.Core.Models
 		[DataMember(Name = "label")]
 		public string Label { get; set; }
 		[DataMember(Name = "MountingId")]
-		public int MoundingId { get; set; }
+		public int MountingId { get; set; }
 	}
 }

@@ -135,7 +135,7 @@ namespace Compass.SpeedLimit.Core.Services
 					mountings.Add(new Mounting()
 					{
 						Name = data.Label,
-						PmsId = data.MoundingId
+						PmsId = data.MountingId
 					});
 				}
 			}
@@ -162,7 +162,7 @@ namespace Compass.SpeedLimit.Core.Services
 
 		public async Task<IEnumerable<MaintenancePriority>> GetMaintenancePriorities(DateTime lastSyncDateTime)
 		{
-			var maintenancePriorityData = await _client.Get<MaintenancePriorityResponse>(AppConfig.UrlGetMaintenancePrioritis);
+			var maintenancePriorityData = await _client.Get<MaintenancePriorityResponse>(AppConfig.UrlGetMaintenancePriorities);
 			var maintenancePriorities = new List<MaintenancePriority>();
 			if (maintenancePriorityData.Success)
 			{

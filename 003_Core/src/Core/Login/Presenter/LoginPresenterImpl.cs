@@ -44,7 +44,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.Presenter
                         return;
                     }
 
-                    var delta = DateTime.UtcNow - info.LastVersionCkeckUtc;
+                    var delta = DateTime.UtcNow - info.LastVersionCheckUtc;
 
                     if (delta.TotalDays >= AppConfig.OfflineLimitDays)
                     {

@@ -50,7 +50,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Presenter
                         return;
                     }
 
-                    if ((DateTime.UtcNow - versionInfo.LastVersionCkeckUtc).TotalDays >= AppConfig.OfflineLimitDays)
+                    if ((DateTime.UtcNow - versionInfo.LastVersionCheckUtc).TotalDays >= AppConfig.OfflineLimitDays)
                     {
                         Callback(() => _baseView.OnSyncFailed("The application has been offline for a long period of time. Please login online."));
                         Callback(() => _baseView.SyncAuthenticationFailed());
