@@ -49,8 +49,7 @@ namespace Compass.SpeedLimit.Core.Services
             if (response.IsSuccessStatusCode)
             {
                 string responseMessageContent = await response.Content.ReadAsStringAsync();
-                T responseObject = JsonConvert.DeserializeObject<T>(responseMessageContent);
-                return responseObject;
+                return JsonConvert.DeserializeObject<T>(responseMessageContent);
             }
             return null;
         }
@@ -60,8 +59,7 @@ namespace Compass.SpeedLimit.Core.Services
             var response = await _client.GetAsync(url);
             if (response.IsSuccessStatusCode)
             {
-                byte[] responseMessageContent = await response.Content.ReadAsByteArrayAsync();
-                return responseMessageContent;
+                return await response.Content.ReadAsByteArrayAsync();
             }
             return null;
         }
@@ -90,9 +88,8 @@ namespace Compass.SpeedLimit.Core.Services
                     return null;
                 }
 
-                string authResponseS = await postResponse.Content.ReadAsStringAsync();
-                T auth = JsonConvert.DeserializeObject<T>(authResponseS);
-                return auth;
+                string responseContent = await postResponse.Content.ReadAsStringAsync();
+                return JsonConvert.DeserializeObject<T>(responseContent);
             }
             catch (Exception)
             {
@@ -124,9 +121,8 @@ namespace Compass.SpeedLimit.Core.Services
                     return null;
                 }
 
-                string putResponses = await putResponse.Content.ReadAsStringAsync();
-                T put = JsonConvert.DeserializeObject<T>(putResponses);
-                return put;
+                string responseContent = await putResponse.Content.ReadAsStringAsync();
+                return JsonConvert.DeserializeObject<T>(responseContent);
             }
             catch (Exception)
             {
@@ -151,9 +147,8 @@ namespace Compass.SpeedLimit.Core.Services
                     return null;
                 }
 
-                string deleteResponses = await deleteResponse.Content.ReadAsStringAsync();
-                T delete = JsonConvert.DeserializeObject<T>(deleteResponses);
-                return delete;
+                string responseContent = await deleteResponse.Content.ReadAsStringAsync();
+                return JsonConvert.DeserializeObject<T>(responseContent);
             }
             catch (Exception)
             {

@@ -39,8 +39,7 @@ namespace Compass.SpeedLimit.Core.Services
 		public async Task<AuthenticateUserResponse> AuthenticateUser(string username, string password)
 		{
 			var authenticationService = new PmsAuthenticationServices(AppConfig.ServiceUrl);
-			var authData = await authenticationService.AuthenticateUser(username, password);
-			return authData;
+			return await authenticationService.AuthenticateUser(username, password);
 		}
 
 		#endregion
@@ -48,14 +47,12 @@ namespace Compass.SpeedLimit.Core.Services
 
 		public async Task<CreateSignResponse> CreateSign(CreateSignParameter sign)
 		{
-			var posSign = await _client.Post<CreateSignResponse, CreateSignParameter>(AppConfig.UrlCreateSign, sign);
-			return posSign;
+			return await _client.Post<CreateSignResponse, CreateSignParameter>(AppConfig.UrlCreateSign, sign);
 		}
 
 		public async Task<CreateSignResponse> UpdateSign(UpdateSignParameter sign)
 		{
-			var putSign = await _client.Put<CreateSignResponse, UpdateSignParameter>(string.Format(AppConfig.UrlUpdateSign, sign.PmsSignId), sign);
-			return putSign;
+			return await _client.Put<CreateSignResponse, UpdateSignParameter>(string.Format(AppConfig.UrlUpdateSign, sign.PmsSignId), sign);
 		}
 
 		public async Task<byte[]> GetSignAttachment(int attachmentPmsId, bool isThumbnail = true)
@@ -65,14 +62,12 @@ namespace Compass.SpeedLimit.Core.Services
 			{
 				url = AppConfig.UrlGetSignAttachment;
 			}
-			var signAttachmentResponse = await _client.GetImage(string.Format(url, attachmentPmsId));
-			return signAttachmentResponse;
+			return await _client.GetImage(string.Format(url, attachmentPmsId));
 		}
 
 		public async Task<SimpleResponse> DeleteSign(int? signId)
 		{
-			var deleteSignData = await _client.Delete<SimpleResponse>(string.Format(AppConfig.UrlDeleteSign, signId));
-			return deleteSignData;
+			return await _client.Delete<SimpleResponse>(string.Format(AppConfig.UrlDeleteSign, signId));
 		}
 
 		public async Task<Dictionary<Status, StatusSpeedLimit[]>> GetStatusSpeedLimit(DateTime lastSyncDateTime)
@@ -208,7 +203,7 @@ namespace Compass.SpeedLimit.Core.Services
 						PmsThumbnailName = x.FileName,
 					}).ToList(),
 					IsNonTSMCompliant = updatedSign.NonTsmCompliant,
-					MobileSignId = updatedSign.MobileSignId ?? default(Guid?),
+					MobileSignId = updatedSign.MobileSignId,
 					PmsMountingId = updatedSign.SignMountingId,
 					PmsMaintenanceIssueId = updatedSign.MaintenanceIssueId,
 					PmsMaintenancePriorityId = updatedSign.MaintenancePriorityId,

@@ -561,10 +561,10 @@ namespace Compass.SpeedLimit.Core.Services
                     var localSignImagesPmsId = imagesToSave.Where(t => t.PmsId > 0).Select(t => t.PmsId);
 
                     var serverPmsIds = sign.Images.Select(t => t.PmsId);
-                    var signsRemoved = localSignImagesPmsId.Where(t => !serverPmsIds.Contains(t)).ToList();
+                    var removedImagePmsIds = localSignImagesPmsId.Where(t => !serverPmsIds.Contains(t)).ToList();
 
                     var existingImages = _manager.GetSignImages(sign.Id);
-                    foreach (var image in existingImages.Where(id => id.PmsId > 0 && signsRemoved.Contains(id.PmsId)))
+                    foreach (var image in existingImages.Where(p => p.PmsId > 0 && removedImagePmsIds.Contains(p.PmsId)))
                     {
                         _manager.DeleteImage(image.Id);
                     }
@@ -759,9 +759,7 @@ namespace Compass.SpeedLimit.Core.Services
 
         public IEnumerable<Status> GetStatuses()
         {
-            var result = _manager.GetStatuses();
-
-            return result;
+            return _manager.GetStatuses();
         }
 
         public IEnumerable<StatusSpeedLimit> GetSpeedSignLimits(int pmsStatusId)
@@ -773,41 +771,29 @@ namespace Compass.SpeedLimit.Core.Services
                 throw new ArgumentException("Status was not found");
             }
 
-            var result = _manager.GetSpeedSignLimits(pmsStatusId);
-
-            return result;
+            return _manager.GetSpeedSignLimits(pmsStatusId);
         }
 
         public IEnumerable<StatusSpeedLimit> GetSpeedSignLimits() => _manager.GetSpeedSignLimits();
 
         public IEnumerable<Size> GetSizes()
         {
-            var result = _manager.GetSizes();
-
-            return result;
+            return _manager.GetSizes();
         }
 
         public IEnumerable<Mounting> GetMountings()
         {
-            var result = _manager.GetMountings();
-
-            return result;
+            return _manager.GetMountings();
         }
 
         public IEnumerable<MaintenanceIssue> GetMaintenanceIssues()
         {
-            var result = _manager.GetMaintenanceIssues();
-
-
-            return result;
+            return _manager.GetMaintenanceIssues();
         }
 
         public IEnumerable<MaintenancePriority> GetMaintenancePriorities()
         {
-            var result = _manager.GetMaintenancePriorities();
-
-
-            return result;
+            return _manager.GetMaintenancePriorities();
         }
 
         #endregion
@@ -855,10 +841,7 @@ namespace Compass.SpeedLimit.Core.Services
                 throw new PmsLocalUserNotFoundException("Local user not found");
             }
 
-            var user = _manager.GetUser(username);
-
-
-            return user;
+            return _manager.GetUser(username);
         }
 
         #endregion
@@ -919,9 +902,7 @@ namespace Compass.SpeedLimit.Core.Services
                 throw new ArgumentException("User was not found");
             }
 
-            var result = _manager.GetPendingSigns(userId);
-
-            return result;
+            return _manager.GetPendingSigns(userId);
         }
 
         public Sign GetSign(int id) => _manager.GetSign(id);
@@ -976,9 +957,7 @@ namespace Compass.SpeedLimit.Core.Services
 
         public async Task<byte[]> GetSignAttachment(int attachmentPmsId, bool isThumbnail = true)
         {
-           var data = await _webServices.GetSignAttachment(attachmentPmsId, isThumbnail);
-
-            return data;
+            return await _webServices.GetSignAttachment(attachmentPmsId, isThumbnail);
         }
 
         #endregion
