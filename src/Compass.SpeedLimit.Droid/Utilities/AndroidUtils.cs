@@ -37,7 +37,7 @@ namespace Compass.SpeedLimit.Droid.Utilities
         /// <summary>
         /// The permissions the app needs that the user has not granted yet
         /// </summary>
-        public static Task<List<string>> GetNotGratedPermissions()
+        public static Task<List<string>> GetNotGrantedPermissions()
         {
             return Task.FromResult(RequiredPermissions
                 .Where(permission => ContextCompat.CheckSelfPermission(Application.Context, permission) != Permission.Granted)

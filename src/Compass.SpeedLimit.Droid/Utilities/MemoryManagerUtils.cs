@@ -7,7 +7,7 @@ namespace Compass.SpeedLimit.Droid.Utilities
         /// <summary>
         /// Collects the garbage, waiting for the finalizers when asked
         /// </summary>
-        public static void InvokeCGCollect(bool waitForFinalizers = false)
+        public static void InvokeGCCollect(bool waitForFinalizers = false)
         {
             GC.Collect();
             if (waitForFinalizers)

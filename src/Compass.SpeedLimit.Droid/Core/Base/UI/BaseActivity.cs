@@ -112,7 +112,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.UI
                     break;
                 case Resource.Id.log_out_item:
                     AppCenterEventUtil.AddEvent("LogOutMenuItemClicked", null);
-                    DisplayLogoutAlertDiolog();
+                    DisplayLogoutAlertDialog();
                     break;
                 case Resource.Id.upload_sample_instruction_item:
                     AppCenterEventUtil.AddEvent("SyncMenuItemClicked", null);
@@ -250,7 +250,7 @@ namespace Compass.SpeedLimit.Droid.Core.Base.UI
             return progressDialog;
         }
 
-        private void DisplayLogoutAlertDiolog()
+        private void DisplayLogoutAlertDialog()
         {
             Logger.Info(Tag, "Display Log Out Dialog");
 

@@ -35,7 +35,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         private View _loginForm;
         private View _loadingLayout;
         private View _loadingSync;
-        private EditText _usernamEditText;
+        private EditText _usernameEditText;
         private EditText _passwordEditText;
         private Spinner _countiesSpinner;
         private ISharedPreferences _preferences;
@@ -109,8 +109,8 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
             _loadingLayout = view.FindViewById(Resource.Id.loadingLayout);
             _loadingSync = view.FindViewById(Resource.Id.loadingSync);
 
-            _usernamEditText = view.FindViewById<EditText>(Resource.Id.etUsername);
-            _usernamEditText.Text = PreferencesUtils.GetString(UserNameKey, "");
+            _usernameEditText = view.FindViewById<EditText>(Resource.Id.etUsername);
+            _usernameEditText.Text = PreferencesUtils.GetString(UserNameKey, "");
             _passwordEditText = view.FindViewById<EditText>(Resource.Id.etPassword);
             _loginForm = view.FindViewById(Resource.Id.loginForm);
 
@@ -388,7 +388,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                 return;
             }
 
-            if (string.IsNullOrEmpty(_usernamEditText.Text) || string.IsNullOrEmpty(_passwordEditText.Text))
+            if (string.IsNullOrEmpty(_usernameEditText.Text) || string.IsNullOrEmpty(_passwordEditText.Text))
             {
                 Toast.MakeText(Context, "Please enter your credentials", ToastLength.Short).Show();
                 return;
@@ -396,16 +396,16 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
 
             string messageType = "Login";
             Dictionary<string, string> loginInfoAttributes = new Dictionary<string, string>();
-            loginInfoAttributes.Add("Username", _usernamEditText.Text);
+            loginInfoAttributes.Add("Username", _usernameEditText.Text);
             loginInfoAttributes.Add("LocalAuth", _countySelected);
             AppCenterEventUtil.AddEvent(messageType, loginInfoAttributes);
 
             Activity.RunOnUiThread(async () =>
             {
-                var notGratedPermissions = await AndroidUtils.GetNotGratedPermissions();
-                if (notGratedPermissions.Count > 0)
+                var notGrantedPermissions = await AndroidUtils.GetNotGrantedPermissions();
+                if (notGrantedPermissions.Count > 0)
                 {
-                    RequestPermissions(notGratedPermissions.ToArray(), PermissionRequestId);
+                    RequestPermissions(notGrantedPermissions.ToArray(), PermissionRequestId);
                 }
                 else
                 {
@@ -422,7 +422,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
             SpeedLimitApp.Current.SetCounty(_countySelected);
 
             // save username to preferences
-            PreferencesUtils.PutString(UserNameKey, _usernamEditText.Text);
+            PreferencesUtils.PutString(UserNameKey, _usernameEditText.Text);
 
             // Create login instance and notify authenticating event
             _loginPresenterImpl = new LoginPresenterImpl(_logger, this, SpeedLimitApp.Current.Services);
@@ -434,7 +434,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
 
             // proceed authenticate
             string versionName = ((Context)Activity).PackageManager.GetPackageInfo(((Context)Activity).PackageName, 0).VersionName;
-            _loginPresenterImpl.Login(new UserLogin { UserName = _usernamEditText.Text.Trim(), Password = _passwordEditText.Text }, versionName);
+            _loginPresenterImpl.Login(new UserLogin { UserName = _usernameEditText.Text.Trim(), Password = _passwordEditText.Text }, versionName);
         }
     }
 }

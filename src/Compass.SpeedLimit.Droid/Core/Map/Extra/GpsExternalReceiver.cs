@@ -30,9 +30,9 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
             {
                 case BluetoothDevice.ActionAclDisconnected:
                     {
-                        var externalDeviceDisConnected = GetExternalGpsDeviceName(intent);
-                        if (externalDeviceDisConnected == null) break;
-                        _log.Info(Tag,$"Disconnected External Device name: {externalDeviceDisConnected}");
+                        var externalDeviceDisconnected = GetExternalGpsDeviceName(intent);
+                        if (externalDeviceDisconnected == null) break;
+                        _log.Info(Tag,$"Disconnected External Device name: {externalDeviceDisconnected}");
                         StopGpsService(context);
                         Toast.MakeText(context, "External GPS disconnected", ToastLength.Short).Show();
                         break;

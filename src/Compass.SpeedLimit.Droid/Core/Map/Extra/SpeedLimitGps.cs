@@ -35,7 +35,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
             _locationManager = context.GetSystemService(Context.LocationService) as LocationManager;
         }
 
-        public void ResetEventsListerners()
+        public void ResetEventListeners()
         {
             OnAccuracyChange = null;
             OnLocationChange = null;
@@ -96,7 +96,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
         {
             _logger.Info(Tag, $"{nameof(OnProviderDisabled)}() Provider: {provider}");
             Reset();
-            GpsUnavaible();
+            GpsUnavailable();
         }
 
         public void OnProviderEnabled(string provider)
@@ -110,7 +110,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
             if (status == Availability.OutOfService || status == Availability.TemporarilyUnavailable)
             {
                 _logger.Info(Tag, $"Gps status: {status}");
-                GpsUnavaible();
+                GpsUnavailable();
             }
         }
 
@@ -119,17 +119,17 @@ namespace Compass.SpeedLimit.Droid.Core.Map.Extra
             if (e != GpsEvent.Stopped)
                 return;
             _logger.Info(Tag, "Gps Event Stopped");
-            GpsUnavaible();
+            GpsUnavailable();
         }
 
         public void StopListeningGps()
         {
             _logger.Info(Tag, $"{nameof(StopListeningGps)}()");
             _locationManager.RemoveUpdates(this);
-            ResetEventsListerners();
+            ResetEventListeners();
         }
 
-        private void GpsUnavaible()
+        private void GpsUnavailable()
         {
             OnAccuracyChange?.Invoke(-1);
         }

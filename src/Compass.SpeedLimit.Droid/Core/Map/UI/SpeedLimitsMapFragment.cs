@@ -38,7 +38,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
     {
         public delegate void OnSetLocationEvent(MapLocation location);
 
-        private const string FragrementTag = nameof(SpeedLimitsMapFragment);
+        private const string FragmentTag = nameof(SpeedLimitsMapFragment);
         private readonly Dictionary<string, SignClusterItem> _listOfMarkersNotClustered = new Dictionary<string, SignClusterItem>();
         private const string MapTypePreferencesKey = "map_type";
         private const string SortSignListType = "sings_list_type";
@@ -84,7 +84,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         public override void OnCreate(Bundle savedInstanceState)
         {
             _logger = SpeedLimitApp.Current.PmsLog;
-            _logger.Info(FragrementTag, nameof(OnCreate) + "()");
+            _logger.Info(FragmentTag, nameof(OnCreate) + "()");
 
             _mapLocation = new MapLocation();
 
@@ -103,7 +103,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            _logger.Info(FragrementTag, nameof(OnCreateView) + "()");
+            _logger.Info(FragmentTag, nameof(OnCreateView) + "()");
             base.OnCreateView(inflater, container, savedInstanceState);
 
             var rootView = inflater.Inflate(Resource.Layout.fragment_speedlimits_map, container, false);
@@ -147,7 +147,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         {
             base.OnResume();
 
-            _logger.Info(FragrementTag, nameof(OnResume) + "()");
+            _logger.Info(FragmentTag, nameof(OnResume) + "()");
 
             CheckPlayServices();
 
@@ -171,7 +171,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public void OnMapReady(GoogleMap googleMap)
         {
-            _logger.Info(FragrementTag, nameof(OnMapReady) + "()");
+            _logger.Info(FragmentTag, nameof(OnMapReady) + "()");
 
             _googleMap = googleMap;
 
@@ -213,7 +213,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             popup.MenuItemClick += (o, eventArgs) =>
             {
-                _logger.Info(FragrementTag, "Map Type Change to: " + $"{eventArgs.Item.TitleFormatted}");
+                _logger.Info(FragmentTag, "Map Type Change to: " + $"{eventArgs.Item.TitleFormatted}");
                 var mapType = GoogleMap.MapTypeNone;
                 switch (eventArgs.Item.ItemId)
                 {
@@ -235,7 +235,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void _googleMap_MyLocationButtonClick(object sender, GoogleMap.MyLocationButtonClickEventArgs e)
         {
-            GoToCurrentOrLastPositon();
+            GoToCurrentOrLastPosition();
         }
 
         private void _googleMap_MapClick(object sender, GoogleMap.MapClickEventArgs e)
@@ -312,9 +312,9 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             OnReadyEvt?.Invoke();
         }
 
-        public void GoToCurrentOrLastPositon()
+        public void GoToCurrentOrLastPosition()
         {
-            _logger.Info(FragrementTag, nameof(GoToCurrentOrLastPositon) + "()");
+            _logger.Info(FragmentTag, nameof(GoToCurrentOrLastPosition) + "()");
             var latLng = _speedLimitsLimitGps.GetCurrentPosition();
             if (_googleMap == null || latLng == null)
             {
@@ -326,7 +326,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            _logger.Info(FragrementTag, nameof(OnCreateOptionsMenu) + "()");
+            _logger.Info(FragmentTag, nameof(OnCreateOptionsMenu) + "()");
 
             inflater.Inflate(Resource.Menu.map_page_menu, menu);
             _sortSignsMenuItem = menu.FindItem(Resource.Id.menu_action_select_sign_list_sort);
@@ -342,7 +342,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            _logger.Info(FragrementTag, nameof(OnOptionsItemSelected) + "() Item: " + $"{item.TitleFormatted}");
+            _logger.Info(FragmentTag, nameof(OnOptionsItemSelected) + "() Item: " + $"{item.TitleFormatted}");
 
             switch (item.ItemId)
             {
@@ -370,8 +370,8 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         public override void OnDestroy()
         {
             base.OnDestroy();
-            _logger.Info(FragrementTag, nameof(OnDestroy) + "()");
-            _speedLimitsLimitGps.ResetEventsListerners();
+            _logger.Info(FragmentTag, nameof(OnDestroy) + "()");
+            _speedLimitsLimitGps.ResetEventListeners();
         }
 
         protected override IAbstractPresenter GetAbstractPresenter()
@@ -381,7 +381,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public void SetSignFormFragment(ISignFormFragment<int, Entities.Sign> signFormFragment)
         {
-            _logger?.Info(FragrementTag, nameof(SetSignFormFragment) + "()");
+            _logger?.Info(FragmentTag, nameof(SetSignFormFragment) + "()");
             _signFormFormFragment = signFormFragment;
         }
 
@@ -392,7 +392,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public void ViewSignScreen(Entities.Sign sign)
         {
-            _logger.Info(FragrementTag, $"{nameof(ViewSignScreen)}" + "() SingId: " + $"{sign?.Id}");
+            _logger.Info(FragmentTag, $"{nameof(ViewSignScreen)}" + "() SingId: " + $"{sign?.Id}");
 
             _showMenuSignFilter = true;
             _editLocationLayoutEnable = false;
@@ -421,7 +421,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public void LocationSelectionScreen(MapLocation location)
         {
-            _logger.Info(FragrementTag, $"{nameof(LocationSelectionScreen)}" + "() Location: " + $"{location?.Location}");
+            _logger.Info(FragmentTag, $"{nameof(LocationSelectionScreen)}" + "() Location: " + $"{location?.Location}");
             _googleMap.Clear();
             _mClusterManager.ClearItems();
             _showMenuSignFilter = false;
@@ -444,7 +444,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             }
             else
             {
-                GoToCurrentOrLastPositon();
+                GoToCurrentOrLastPosition();
             }
         }
 
@@ -498,7 +498,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
                 {
                     try
                     {
-                        using (var bitmapDescriptor = GetSelectedSignBitmapDescritpor())
+                        using (var bitmapDescriptor = GetSelectedSignBitmapDescriptor())
                         {
                             marker.SetIcon(bitmapDescriptor);
                         }
@@ -517,7 +517,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         public async void ShowSigns(IEnumerable<Entities.Sign> signs)
         {
-            _logger.Info(FragrementTag, nameof(ShowSigns) + "()");
+            _logger.Info(FragmentTag, nameof(ShowSigns) + "()");
 
             _signClusterItems = await System.Threading.Tasks.Task.Factory.StartNew(() =>
                 signs.Select(signGlobal =>
@@ -571,7 +571,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
                     }
                     catch (Exception e)
                     {
-                        _logger.Error(FragrementTag,
+                        _logger.Error(FragmentTag,
                             nameof(OnClickMarker) + " - exception occured: " + e.Message);
                     }
 
@@ -588,7 +588,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             try
             {
-                _currentSignSelected.Marker.SetIcon(GetSelectedSignBitmapDescritpor());
+                _currentSignSelected.Marker.SetIcon(GetSelectedSignBitmapDescriptor());
             }
             catch (Java.Lang.Exception e)
             {
@@ -598,7 +598,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             ZoomToSign(_currentSignSelected.SignGlobal);
         }
 
-        private BitmapDescriptor GetSelectedSignBitmapDescritpor()
+        private BitmapDescriptor GetSelectedSignBitmapDescriptor()
         {
             var layers = new LayerDrawable(
                 new[]
@@ -621,7 +621,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void UnSelectedSign()
         {
-            _logger.Info(FragrementTag, nameof(UnSelectedSign) + "s()");
+            _logger.Info(FragmentTag, nameof(UnSelectedSign) + "s()");
 
             try
             {
@@ -631,7 +631,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             }
             catch (Exception e)
             {
-                _logger.Error(FragrementTag,
+                _logger.Error(FragmentTag,
                     nameof(UnSelectedSign) + " - exception occured: " + e.Message);
             }
 
@@ -644,7 +644,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private LatLngBounds CalculateTheBoundsForSigns(IEnumerable<Entities.Sign> signs)
         {
-            _logger.Info(FragrementTag, nameof(CalculateTheBoundsForSigns) + "()");
+            _logger.Info(FragmentTag, nameof(CalculateTheBoundsForSigns) + "()");
             var builder = new LatLngBounds.Builder();
             foreach (var sign in signs)
             {
@@ -656,13 +656,13 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void ZoomToMarkers(LatLngBounds box)
         {
-            _logger.Info(FragrementTag, nameof(ZoomToMarkers) + "()");
+            _logger.Info(FragmentTag, nameof(ZoomToMarkers) + "()");
             _googleMap.AnimateCamera(CameraUpdateFactory.NewLatLngBounds(box, /*padding*/ 75));
         }
 
         private void ZoomToSign(Entities.Sign sign)
         {
-            _logger.Info(FragrementTag, nameof(ZoomToSign) + "()");
+            _logger.Info(FragmentTag, nameof(ZoomToSign) + "()");
 
             var location = new LatLng(sign.Latitude, sign.Longitude);
 
@@ -675,7 +675,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void RefreshViews()
         {
-            _logger.Info(FragrementTag, nameof(RefreshViews) + "()");
+            _logger.Info(FragmentTag, nameof(RefreshViews) + "()");
             if (_editLocationLayout == null || _googleMap == null)
             {
                 return;
@@ -688,7 +688,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void OnSetLocationClick()
         {
-            _logger.Info(FragrementTag, nameof(OnSetLocationClick) + "()");
+            _logger.Info(FragmentTag, nameof(OnSetLocationClick) + "()");
 
             var currentTime = DateTime.Now;
             _mapLocation.SetLocationTime = currentTime;
@@ -705,7 +705,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private MarkerOptions GetMarkerOptions(LatLng location, int drawableId)
         {
-            _logger.Info(FragrementTag, nameof(GetMarkerOptions) + "() Location:" + $"{location}");
+            _logger.Info(FragmentTag, nameof(GetMarkerOptions) + "() Location:" + $"{location}");
             var options = new MarkerOptions().SetPosition(location);
             options.SetPosition(location);
             var icon = BitmapDescriptorFactory.FromResource(drawableId);
@@ -725,13 +725,13 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void CheckPlayServices()
         {
-            _logger.Info(FragrementTag, nameof(CheckPlayServices) + "()");
+            _logger.Info(FragmentTag, nameof(CheckPlayServices) + "()");
 
             var resultCode = GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(Activity);
 
             if (resultCode == ConnectionResult.Success)
             {
-                _logger.Info(FragrementTag, "Google Play Services OK!");
+                _logger.Info(FragmentTag, "Google Play Services OK!");
                 _touchableWrapper.Visibility = ViewStates.Visible;
                 _errorGooglePlayServiceLayout.Visibility = ViewStates.Gone;
             }
@@ -746,7 +746,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
                 errorText.Text =
                     $"Google Play Services does not work! This is the error code: {GoogleApiAvailability.Instance.GetErrorString(resultCode)}";
 
-                _logger.Info(FragrementTag,
+                _logger.Info(FragmentTag,
                     $"Google Play Services Not Ok! String Code: {GoogleApiAvailability.Instance.GetErrorString(resultCode)}");
 
                 if (GoogleApiAvailability.Instance.IsUserResolvableError(resultCode))
@@ -755,12 +755,12 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
                    {
                        try
                        {
-                           _logger.Info(FragrementTag, "User click button to solve the Google Play Service problems");
+                           _logger.Info(FragmentTag, "User click button to solve the Google Play Service problems");
                            GoogleApiAvailability.Instance.GetErrorResolutionPendingIntent(Activity, resultCode, 0).Send();
                        }
                        catch (PendingIntent.CanceledException e)
                        {
-                          _logger.Error(FragrementTag, e.Message);
+                          _logger.Error(FragmentTag, e.Message);
                        }
                    };
                 }
@@ -858,7 +858,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
                     {
                         try
                         {
-                            marker.SetIcon(_speedLimitsMap.GetSelectedSignBitmapDescritpor());
+                            marker.SetIcon(_speedLimitsMap.GetSelectedSignBitmapDescriptor());
                         }
                         catch (Java.Lang.Exception e)
                         {

@@ -16,7 +16,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 {
     public class FileListFragment : AndroidX.Fragment.App.ListFragment
     {
-        private const string Fragrement_Tag = "FileListFragment";
+        private const string FragmentTag = "FileListFragment";
         private FileListAdapter adapter;
         private DirectoryInfo directory;
         private IPmsLog _logger;
@@ -31,7 +31,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             base.OnCreate(savedInstanceState);
 
             _logger = SpeedLimitApp.Current.PmsLog;
-            _logger.Info(Fragrement_Tag, "OnCreate()");
+            _logger.Info(FragmentTag, "OnCreate()");
 
             adapter = new FileListAdapter(Activity, new FileSystemInfo[] {}); //create empty adapter.
             ListAdapter = adapter; //and attach it.
@@ -41,14 +41,14 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            _logger.Info(Fragrement_Tag, "OnCreateOptionsMenu()");
+            _logger.Info(FragmentTag, "OnCreateOptionsMenu()");
             inflater.Inflate(Resource.Menu.filepicker, menu);
             base.OnCreateOptionsMenu(menu, inflater);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            _logger.Info(Fragrement_Tag, "OnOptionsItemSelected() Title: " + item.TitleFormatted);
+            _logger.Info(FragmentTag, "OnOptionsItemSelected() Title: " + item.TitleFormatted);
             // Handle item selection
             if (item.ItemId == Resource.Id.action_new_folder)
             {
@@ -63,7 +63,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 
         private void OpenNewFolderDialog()
         {
-            _logger.Info(Fragrement_Tag, "OpenNewFolderDialog()");
+            _logger.Info(FragmentTag, "OpenNewFolderDialog()");
             var builder = new AlertDialog.Builder(Activity);
             var view = Activity.LayoutInflater.Inflate(Resource.Layout.FileDialog, null);
             var editText = view.FindViewById<EditText>(Resource.Id.etNewFolder);
@@ -81,7 +81,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 
         private void CreateFolder(string baseFolder, string newFolder)
         {
-            _logger.Info(Fragrement_Tag, "CreateFolder() NewFolder: " + newFolder);
+            _logger.Info(FragmentTag, "CreateFolder() NewFolder: " + newFolder);
             try
             {
                 var path = System.IO.Path.Combine(baseFolder, newFolder);
@@ -100,18 +100,18 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             catch (Exception e)
             {
                 Toast.MakeText(Activity, "Error creating the selected folder.", ToastLength.Short).Show();
-                _logger.Error(Fragrement_Tag, e.Message);
+                _logger.Error(FragmentTag, e.Message);
             }
         }
 
         public override void OnListItemClick(ListView l, View v, int position, long id)
         {
-            _logger.Info(Fragrement_Tag, "OnListItemClick() position: " + position);
+            _logger.Info(FragmentTag, "OnListItemClick() position: " + position);
             var item = adapter.GetItem(position);
 
             if (Helpers.IsFile(item))
             {
-                Log.Verbose(Fragrement_Tag, "The file {0} was clicked.", item.FullName);
+                Log.Verbose(FragmentTag, "The file {0} was clicked.", item.FullName);
                 Toast.MakeText(Activity, "You selected file " + item.FullName, ToastLength.Short).Show();
 
                 //File has been selected, send back to caller.
@@ -129,13 +129,13 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
         public override void OnResume()
         {
             base.OnResume();
-            _logger.Info(Fragrement_Tag, "OnResume()");
+            _logger.Info(FragmentTag, "OnResume()");
             RefreshFilesList(defaultInitialDirectory);
         }
 
         public void RefreshFilesList(string targetDirectory)
         {
-            _logger.Info(Fragrement_Tag, "RefreshFileList() directory: " + targetDirectory);
+            _logger.Info(FragmentTag, "RefreshFileList() directory: " + targetDirectory);
             IList<FileSystemInfo> visibleThings = new List<FileSystemInfo>();
             var dir = new DirectoryInfo(targetDirectory);
 
@@ -164,8 +164,8 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
                             }
                             catch (Exception exception)
                             {
-                                _logger.Debug(Fragrement_Tag, "Directory " + item.FullName + "is not writable.");
-                                _logger.Error(Fragrement_Tag, exception.Message);
+                                _logger.Debug(FragmentTag, "Directory " + item.FullName + "is not writable.");
+                                _logger.Error(FragmentTag, exception.Message);
                             } //directory simply won't be added to list if it can't be opened.
                         }
                         break;
@@ -175,7 +175,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             }
             catch (Exception exc)
             {
-                _logger.Error(Fragrement_Tag, "Couldn't access the directory " + targetDirectory + "; " + exc);
+                _logger.Error(FragmentTag, "Couldn't access the directory " + targetDirectory + "; " + exc);
                 Toast.MakeText(Activity, "Problem retrieving contents of " + targetDirectory, ToastLength.Long).Show();
                 return;
             }
@@ -186,12 +186,12 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             var textView = Activity.FindViewById<TextView>(Resource.Id.tvCurrentFolderPath);
             if (textView != null)
                 textView.Text = directory.FullName;
-            _logger.Debug(Fragrement_Tag, "Displaying the contents of directory " + targetDirectory);
+            _logger.Debug(FragmentTag, "Displaying the contents of directory " + targetDirectory);
         }
 
         public void UpOneLevel()
         {
-            _logger.Info(Fragrement_Tag, "UpOneLevel()");
+            _logger.Info(FragmentTag, "UpOneLevel()");
             var parent = directory?.Parent;
 
             if (parent != null && !string.IsNullOrWhiteSpace(parent.FullName)) //null if no parent.

@@ -15,7 +15,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
     public class SettingsFragment : PreferenceFragmentCompat,
         ISharedPreferencesOnSharedPreferenceChangeListener
     {
-        private const string Fragrement_Tag = "SettingsFragment";
+        private const string FragmentTag = "SettingsFragment";
         private IPmsLog _logger;
         private IFilePicker _filePicker;
         public override void OnCreate(Bundle savedInstanceState)
@@ -24,7 +24,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 
             _logger = _logger ?? SpeedLimitApp.Current.PmsLog;
 
-            _logger.Info(Fragrement_Tag, "OnCreate()");
+            _logger.Info(FragmentTag, "OnCreate()");
 
             PreferenceManager.SharedPreferencesName = SpeedLimitApp.Current.CurrentPreferenceFileName;
             var picturesFolderPreference = (Preference)FindPreference("pref_pictures_folder");
@@ -85,7 +85,7 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
 
             _logger = _logger ?? SpeedLimitApp.Current.PmsLog;
 
-            _logger.Info(Fragrement_Tag, "OnAttach()");
+            _logger.Info(FragmentTag, "OnAttach()");
 
             try
             {
@@ -93,14 +93,14 @@ namespace Compass.SpeedLimit.Droid.Core.Settings.UI
             }
             catch (Java.Lang.ClassCastException)
             {
-                _logger.Error(Fragrement_Tag, "ClassCastException at OnAttach(). Activity must implement IFilePicker interface.");
+                _logger.Error(FragmentTag, "ClassCastException at OnAttach(). Activity must implement IFilePicker interface.");
                 throw new Java.Lang.ClassCastException(Activity + " must implement IFilePicker interface");
             }
         }
 
         public void OnSharedPreferenceChanged(ISharedPreferences sharedPreferences, string key)
         {
-            _logger.Info(Fragrement_Tag, "OnSharedPreferenceChanged() key: " + key);
+            _logger.Info(FragmentTag, "OnSharedPreferenceChanged() key: " + key);
             if (key == "pref_pictures_folder")
             {
                 var picturesFolderPref = FindPreference(key);

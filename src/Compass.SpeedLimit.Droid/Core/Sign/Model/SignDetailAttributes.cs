@@ -18,6 +18,6 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.Model
 
         public IEnumerable<MaintenancePriority> MaintenancePriorities { get; set; }
 
-        public IEnumerable<double> RoadWiths { get; set; }
+        public IEnumerable<double> RoadWidths { get; set; }
     }
 }

@@ -54,7 +54,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI
             signFormLocationFragment?.SetMapFragment(mapFormFragment);
 
             _signFormFragment = (ISignFormFragment<int, Entities.Sign>)SupportFragmentManager.FindFragmentById(Resource.Id.signFormFragment);
-            _signFormFragment.OnSignUploadSucess += (upload) => { Finish(); };
+            _signFormFragment.OnSignUploadSuccess += (upload) => { Finish(); };
             _signFormFragment.OnSignUploadDeleted += (deleted) => { if (!IsTablet) { Finish(); } };
             _signFormFragment.OnSignUploadCanceled += (canceled) => { if (signId == -1) { Finish(); } else { _signFormFragment.ShowSignScreen(signId); } };
 
@@ -72,7 +72,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI
                 };
             }
 
-            MemoryManagerUtils.InvokeCGCollect(true);
+            MemoryManagerUtils.InvokeGCCollect(true);
         }
 
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)

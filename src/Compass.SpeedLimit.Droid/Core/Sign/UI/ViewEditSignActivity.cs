@@ -55,7 +55,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI
             _signFormFragment = (SignFormFragment)SupportFragmentManager.FindFragmentById(Resource.Id.signFormFragment);
             if (_signFormFragment != null)
             {
-                _signFormFragment.OnSignUploadSucess += (upload) => { _logger.Info(Tag, $"OnSignUploadSucess()"); InitialStatusScreen(upload, true); };
+                _signFormFragment.OnSignUploadSuccess += (upload) => { _logger.Info(Tag, $"OnSignUploadSucess()"); InitialStatusScreen(upload, true); };
                 _signFormFragment.OnSignUploadCanceled += (canceled) => { _logger.Info(Tag, $"OnSignUploadCanceled()"); InitialStatusScreen(canceled, false); };
                 _signFormFragment.OnSignUploadDeleted += (deletedSign) => { _logger.Info(Tag, $"OnSignUploadDeleted()"); InitialStatusScreen(null, true); };
             }
@@ -64,7 +64,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI
             _mapFormFragment.OnSetLocation += _mapFormFragment_OnSetLocation;
             signFormLocationFragment?.SetMapFragment(_mapFormFragment);
 
-            MemoryManagerUtils.InvokeCGCollect(false);
+            MemoryManagerUtils.InvokeGCCollect(false);
         }
 
         private void _mapFormFragment_OnSetLocation(Core.Map.Model.MapLocation location)

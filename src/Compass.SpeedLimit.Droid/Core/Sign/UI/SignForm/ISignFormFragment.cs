@@ -2,7 +2,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 {
     public interface ISignFormFragment<in T, out K>
     {
-        event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSucess;
+        event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSuccess;
 
         event SignFormFragment.OnSignUploadCanceledEvent OnSignUploadCanceled;
         

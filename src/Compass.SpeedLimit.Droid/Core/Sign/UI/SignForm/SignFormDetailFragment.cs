@@ -54,11 +54,11 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         //Local Params
         private SignDetail _currentSignDetail;
-        private const string FragrementTag = "SignFormDetailFragment";
+        private const string FragmentTag = "SignFormDetailFragment";
         private bool _editScreen;
         private Compass.SpeedLimit.Core.Entities.Sign _shownSign;
 
-        public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSucess;
+        public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSuccess;
         public event SignFormFragment.OnSignUploadCanceledEvent OnSignUploadCanceled;
         public event SignFormFragment.OnSignUploadDeletedEvent OnSignUploadDeleted;
         public event EventHandler<MapLocation> LocationUpdated;
@@ -68,7 +68,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             base.OnCreate(savedInstanceState);
 
             _logger = SpeedLimitApp.Current.PmsLog;
-            _logger.Info(FragrementTag, "OnCreate()");
+            _logger.Info(FragmentTag, "OnCreate()");
 
             _currentSignDetail = new SignDetail();
             _detailPresenter = new SignFormDetailPresenterImpl(
@@ -79,7 +79,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            _logger.Info(FragrementTag, "OnCreateView()");
+            _logger.Info(FragmentTag, "OnCreateView()");
 
             var view = inflater.Inflate(Resource.Layout.SignFormDetailFragment, container, false);
 
@@ -104,7 +104,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void SetInitialSignDetailsAttrComplete(SignDetailAttributes signDetailAttributes)
         {
-            _logger.Info(FragrementTag, "SetInitialSignDetailsAttrComplete()");
+            _logger.Info(FragmentTag, "SetInitialSignDetailsAttrComplete()");
 
             //Set Status spinner
             var statusAdapter = new HintBaseAdapter<Status>(
@@ -229,7 +229,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void SetSpeedLimits(IEnumerable<StatusSpeedLimit> speedSignLimits)
         {
-            _logger.Info(FragrementTag, "SetSpeedLimits()");
+            _logger.Info(FragmentTag, "SetSpeedLimits()");
 
             //Set Limit A
             _limitASpinner.Tag = CodeSelectPosition;
@@ -260,13 +260,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void SetSpeedLimitsEnable(bool enableSpeedLimits)
         {
-            _logger.Info(FragrementTag, "SetSpeedLimitsEnable() enable: " + enableSpeedLimits);
+            _logger.Info(FragmentTag, "SetSpeedLimitsEnable() enable: " + enableSpeedLimits);
             _limitsView.SetViewAndChildrenEnabled(enableSpeedLimits && _editScreen);
         }
 
         public SignDetail GetSign()
         {
-            _logger.Info(FragrementTag, "GetSign()");
+            _logger.Info(FragmentTag, "GetSign()");
 
             _currentSignDetail.Repeater = _repeaterSwitch.Checked;
             _currentSignDetail.TsmCompliant = _tsmCompliantSwitch.Checked;
@@ -278,19 +278,19 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public bool BackPressed()
         {
-            _logger.Info(FragrementTag, "BackPreseed() Should Failed");
+            _logger.Info(FragmentTag, "BackPreseed() Should Failed");
             throw new System.NotImplementedException();
         }
 
         public void NewSignScreen()
         {
-            _logger.Info(FragrementTag, "NewSignScreen()");
+            _logger.Info(FragmentTag, "NewSignScreen()");
             _editScreen = true;
         }
 
         public void EditSignScreen()
         {
-            _logger.Info(FragrementTag, "EditSignScreen()");
+            _logger.Info(FragmentTag, "EditSignScreen()");
             _editScreen = true;
 
             _signFormDetailView.SetViewAndChildrenEnabled(true);
@@ -299,7 +299,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void ShowSignScreen(Compass.SpeedLimit.Core.Entities.Sign sign)
         {
-            _logger.Info(FragrementTag, "ShowSignScreen() SignId: " + sign?.Id);
+            _logger.Info(FragmentTag, "ShowSignScreen() SignId: " + sign?.Id);
             _editScreen = false;
             _shownSign = sign;
 

@@ -23,7 +23,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 {
     public class SignFormFragment : AbstractFragment, ISignFormView, ISignFormFragment<int, Entities.Sign>
     {
-        private const string Fragrement_Tag = "SignFormFragment";
+        private const string FragmentTag = "SignFormFragment";
         IPmsLog _logger;
 
         View _noSignLayout;
@@ -34,13 +34,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         IMenuItem _saveUploadMenuItem;
         IMenuItem _editMenuItem;
         IMenuItem _cancelUploadMenuItem;
-        IMenuItem _deletMenuItem;
+        IMenuItem _deleteMenuItem;
         bool _editMode;
         bool _selectedMode;
         ISignFormPresenter _signFormPresenter;
         Entities.Sign _currentSignSelected;
 
-        public event OnSignUploadSuccessEvent OnSignUploadSucess;
+        public event OnSignUploadSuccessEvent OnSignUploadSuccess;
         public event OnSignUploadCanceledEvent OnSignUploadCanceled;
         public event OnSignUploadDeletedEvent OnSignUploadDeleted;
         public event EventHandler<MapLocation> LocationUpdated;
@@ -49,7 +49,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         {
             base.OnCreate(savedInstanceState);
             _logger = SpeedLimitApp.Current.PmsLog;
-            _logger.Info(Fragrement_Tag, $"OnCreate()");
+            _logger.Info(FragmentTag, $"OnCreate()");
             _signFormPresenter = new SignFormPresenterImpl(SpeedLimitApp.Current.PmsLog, SpeedLimitApp.Current.Services, this);
             HasOptionsMenu = true;
             _editMode = false;
@@ -57,7 +57,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            _logger.Info(Fragrement_Tag, $"OnCreateView()");
+            _logger.Info(FragmentTag, $"OnCreateView()");
             View view = inflater.Inflate(Resource.Layout.fragment_sign_form, container, false);
             _noSignLayout = view.FindViewById(Resource.Id.noSignLayout);
             _editSignLayout = view.FindViewById<ScrollView>(Resource.Id.editSignLayout);
@@ -76,19 +76,19 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
-            _logger.Info(Fragrement_Tag, $"OnCreateOptionsMenu()");
+            _logger.Info(FragmentTag, $"OnCreateOptionsMenu()");
             inflater.Inflate(Resource.Menu.menu_upload_sign_fragment, menu);
             _saveUploadMenuItem = menu.FindItem(Resource.Id.action_upload_save);
             _cancelUploadMenuItem = menu.FindItem(Resource.Id.action_upload_cancel);
             _editMenuItem = menu.FindItem(Resource.Id.action_item_edit);
-            _deletMenuItem = menu.FindItem(Resource.Id.action_item_delete);
+            _deleteMenuItem = menu.FindItem(Resource.Id.action_item_delete);
             RefreshViews();
             base.OnCreateOptionsMenu(menu, inflater);
         }
 
         public override bool OnOptionsItemSelected(IMenuItem item)
         {
-            _logger.Info(Fragrement_Tag, $"OnOptionsItemSelected() Item: {item.TitleFormatted}");
+            _logger.Info(FragmentTag, $"OnOptionsItemSelected() Item: {item.TitleFormatted}");
             switch (item.ItemId)
             {
                 case Resource.Id.action_upload_save:
@@ -109,7 +109,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void NewSignScreen()
         {
-            _logger.Info(Fragrement_Tag, $"NewSignScreen()");
+            _logger.Info(FragmentTag, $"NewSignScreen()");
             _editMode = true;
             _selectedMode = false;
             RefreshViews();
@@ -120,7 +120,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void EditSignScreen()
         {
-            _logger.Info(Fragrement_Tag, $"EditSignScreen()");
+            _logger.Info(FragmentTag, $"EditSignScreen()");
             _editMode = true;
             _selectedMode = false;
             RefreshViews();
@@ -131,7 +131,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void ShowSignScreen(int signId)
         {
-            _logger.Info(Fragrement_Tag, $"ShowSignScreen() SignId: {signId}");
+            _logger.Info(FragmentTag, $"ShowSignScreen() SignId: {signId}");
             _editMode = false;
             _selectedMode = signId > 0;
             RefreshViews();
@@ -140,14 +140,14 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public Entities.Sign GetSign()
         {
-            _logger.Info(Fragrement_Tag, $"GetSign()");
+            _logger.Info(FragmentTag, $"GetSign()");
             try
             {
                 return GetSignFormFromChilds();
             }
             catch (SignFormException e)
             {
-                _logger.Error(Fragrement_Tag, $"GetSign() - SignFormException - {e.Message}");
+                _logger.Error(FragmentTag, $"GetSign() - SignFormException - {e.Message}");
                 Toast.MakeText(Activity, e.Message, ToastLength.Long).Show();
                 return null;
             }
@@ -155,7 +155,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void ShowSign(Entities.Sign globalSign)
         {
-            _logger.Info(Fragrement_Tag, $"ShowSign() SignId: {globalSign?.Id}");
+            _logger.Info(FragmentTag, $"ShowSign() SignId: {globalSign?.Id}");
             _currentSignSelected = globalSign;
             _signLocationFormFragment.ShowSignScreen(globalSign);
             _signDetailFormFragment.ShowSignScreen(globalSign);
@@ -164,7 +164,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public bool BackPressed()
         {
-            _logger.Info(Fragrement_Tag, $"BackPressed()");
+            _logger.Info(FragmentTag, $"BackPressed()");
             if (_editMode)
             {
                 DisplayEditCancellationDialog();
@@ -175,13 +175,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void SaveSignSuccessed(Entities.Sign signUploaded)
         {
-            _logger.Info(Fragrement_Tag, $"SaveSignSuccessed() SignId: {signUploaded}");
-            Activity.RunOnUiThread(()=>OnSignUploadSucess?.Invoke(signUploaded));
+            _logger.Info(FragmentTag, $"SaveSignSuccessed() SignId: {signUploaded}");
+            Activity.RunOnUiThread(()=>OnSignUploadSuccess?.Invoke(signUploaded));
         }
 
         public void SaveSignFailed()
         {
-            _logger.Info(Fragrement_Tag, $"SaveSignFailed()");
+            _logger.Info(FragmentTag, $"SaveSignFailed()");
             Activity.RunOnUiThread(()=> Toast.MakeText(Activity, "Save Failed", ToastLength.Long).Show());
         }
 
@@ -189,7 +189,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         {
             Activity.RunOnUiThread(() =>
             {
-                _logger.Info(Fragrement_Tag, $"DeletedSignSuccessed() SignId: {deletedSign}");
+                _logger.Info(FragmentTag, $"DeletedSignSuccessed() SignId: {deletedSign}");
                 OnSignUploadDeleted?.Invoke(deletedSign);
             });
         }
@@ -198,14 +198,14 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         {
             Activity.RunOnUiThread(() =>
             {
-                _logger.Info(Fragrement_Tag, $"DeletedSignFailed()");
+                _logger.Info(FragmentTag, $"DeletedSignFailed()");
                 Toast.MakeText(Activity, "Error while deleting the sign", ToastLength.Long).Show();
             });
         }
 
         private void RefreshViews()
         {
-            _logger.Info(Fragrement_Tag, $"RefreshViews()");
+            _logger.Info(FragmentTag, $"RefreshViews()");
             SetLayoutVisibility();
             SetMenuVisibilityByMode();
         }
@@ -221,12 +221,12 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             _saveUploadMenuItem?.SetVisible(_editMode & !_selectedMode);
             _cancelUploadMenuItem?.SetVisible(_editMode & !_selectedMode);
             _editMenuItem?.SetVisible(!_editMode & _selectedMode);
-            _deletMenuItem?.SetVisible(!_editMode & _selectedMode);
+            _deleteMenuItem?.SetVisible(!_editMode & _selectedMode);
         }
 
         private void DisplayEditCancellationDialog()
         {
-            _logger.Info(Fragrement_Tag, $"DisplayEditCancellationDialog()");
+            _logger.Info(FragmentTag, $"DisplayEditCancellationDialog()");
             new AlertDialog.Builder(Activity).SetTitle("Cancel").SetMessage("Are you sure you want to cancel?").SetPositiveButton(Resource.String.sign_form_cancel_yes, (sender, args) =>
             {
                OnSignUploadCanceled?.Invoke(_currentSignSelected);
@@ -237,7 +237,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         private void DisplayDeleteAlertDialog()
         {
-            _logger.Info(Fragrement_Tag, $"DisplayDeleteAlertDialog()");
+            _logger.Info(FragmentTag, $"DisplayDeleteAlertDialog()");
             new AlertDialog.Builder(Activity).SetTitle("Delete Sign").SetMessage("Are you sure you want to delete?").SetPositiveButton(Resource.String.sign_form_cancel_yes, (sender, args) =>
             {
                 _signFormPresenter.DeleteSign(SpeedLimitApp.Current.CurrentUser, _currentSignSelected);
@@ -253,7 +253,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         private Entities.Sign GetSignFormFromChilds()
         {
-            _logger.Info(Fragrement_Tag, $"GetSignFormFromChilds()");
+            _logger.Info(FragmentTag, $"GetSignFormFromChilds()");
             SignLocation signLocation = _signLocationFormFragment.GetSign();
             SignDetail signDetail = _signDetailFormFragment.GetSign();
             SignPicture signPicture = _signPictureFormFragment.GetSign();

@@ -23,13 +23,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 {
     public class SignFormLocationFragment : AbstractFragment ,ISignFormFragment<global::Compass.SpeedLimit.Core.Entities.Sign, SignLocation>
     {
-        public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSucess;
+        public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSuccess;
         public event SignFormFragment.OnSignUploadCanceledEvent OnSignUploadCanceled;
         public event SignFormFragment.OnSignUploadDeletedEvent OnSignUploadDeleted;
 
         
         // Fragment TAD
-        private const string Fragrement_Tag = "SignFormLocationFragment";
+        private const string FragmentTag = "SignFormLocationFragment";
         
         // Application Logger
         private IPmsLog _logger;
@@ -55,13 +55,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         {
             base.OnCreate(savedInstanceState);
             _logger = SpeedLimitApp.Current.PmsLog;
-            _logger.Info(Fragrement_Tag,nameof(OnCreate)+"()");
+            _logger.Info(FragmentTag,nameof(OnCreate)+"()");
         }
         
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
             Bundle savedInstanceState)
         {
-            _logger.Info(Fragrement_Tag,nameof(OnCreateView)+"()");
+            _logger.Info(FragmentTag,nameof(OnCreateView)+"()");
 
             var rootView = inflater.Inflate(Resource.Layout.fragment_signform_location, container, false);
 
@@ -80,7 +80,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void SetMapFragment(ISpeedLimitsMapFragment mapFragment)
         {
-            _logger?.Info(Fragrement_Tag, nameof(SetMapFragment) + "()");
+            _logger?.Info(FragmentTag, nameof(SetMapFragment) + "()");
 
             _mapFragment = mapFragment;
             if (mapFragment != null)
@@ -94,7 +94,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public void NewSignScreen()
         {
-            _logger.Info(Fragrement_Tag, nameof(NewSignScreen) + "()");
+            _logger.Info(FragmentTag, nameof(NewSignScreen) + "()");
             _mapLocation = null;
             
             // Set Text
@@ -108,7 +108,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         
         public void EditSignScreen()
         {
-            _logger.Info(Fragrement_Tag, nameof(EditSignScreen) + "()");
+            _logger.Info(FragmentTag, nameof(EditSignScreen) + "()");
 
             
             // Set Text
@@ -125,7 +125,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         
         public void ShowSignScreen(global::Compass.SpeedLimit.Core.Entities.Sign sign)
         {
-            _logger?.Info(Fragrement_Tag,nameof(ShowSignScreen)+"()");
+            _logger?.Info(FragmentTag,nameof(ShowSignScreen)+"()");
             
             _setLocationLayout.SetViewAndChildrenEnabled(false);
             _getLocationButton.SetViewAndChildrenEnabled(false);
@@ -151,7 +151,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public SignLocation GetSign()
         {
-            _logger.Info(Fragrement_Tag, nameof(GetSign) + "()");
+            _logger.Info(FragmentTag, nameof(GetSign) + "()");
 
             var checkInputValidation = CheckInputValidation(new SignLocation()
             {
@@ -165,7 +165,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         public bool BackPressed()
         {
-            _logger.Info(Fragrement_Tag, nameof(GetSign) + "() - Should fail");
+            _logger.Info(FragmentTag, nameof(GetSign) + "() - Should fail");
 
             throw new NotSupportedException();
         }
@@ -202,7 +202,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
          private SignLocation CheckInputValidation(SignLocation signLocation)
          {
-             _logger.Info(Fragrement_Tag, nameof(CheckInputValidation)+"() Location: " + signLocation.Latitude +","+ signLocation.Longitude);
+             _logger.Info(FragmentTag, nameof(CheckInputValidation)+"() Location: " + signLocation.Latitude +","+ signLocation.Longitude);
              if (!signLocation.Longitude.HasValue || !signLocation.Latitude.HasValue)
              {
                  throw new SignFormException("Please set your location");
@@ -213,7 +213,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
          private void OnSetMapLocationChange(MapLocation location)
          {
-             _logger.Info(Fragrement_Tag, nameof(OnSetMapLocationChange)+"() Location: " + location.Location);
+             _logger.Info(FragmentTag, nameof(OnSetMapLocationChange)+"() Location: " + location.Location);
 
              _mapLocation = location;
              _locationTimeInfoTextView.Text = Resources.GetString(Resource.String.set_location_time_template,

@@ -69,7 +69,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         #region Events
 
-        public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSucess;
+        public event SignFormFragment.OnSignUploadSuccessEvent OnSignUploadSuccess;
 
         public event SignFormFragment.OnSignUploadCanceledEvent OnSignUploadCanceled;
 
@@ -245,9 +245,9 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
                 for (int i = 0; i < _linearLayoutImageContainer.ChildCount; i++)
                 {
                     View childAt = _linearLayoutImageContainer.GetChildAt(i);
-                    ImageButton imageDelteButton = childAt.FindViewById<ImageButton>(Resource.Id.imageItemDeleteButton);
+                    ImageButton imageDeleteButton = childAt.FindViewById<ImageButton>(Resource.Id.imageItemDeleteButton);
 
-                    if (imageDelteButton.Visibility == ViewStates.Gone)
+                    if (imageDeleteButton.Visibility == ViewStates.Gone)
                     {
                         TextView textView = childAt.FindViewById<TextView>(Resource.Id.imageItemTextView);
                         if (!displayedImageNames.Contains(textView.Text))
@@ -360,7 +360,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             AppCenterEventUtil.AddEvent("TakePictureButtonClicked");
             PrintMemory();
-            MemoryManagerUtils.InvokeCGCollect();
+            MemoryManagerUtils.InvokeGCCollect();
 
             await LaunchCamera();
         }
@@ -406,7 +406,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             long total = Java.Lang.Runtime.GetRuntime().TotalMemory();
             Console.WriteLine(string.Format("max: {0} free: {1} total: {2}", maxMemory, freeMemory, total));
 
-            MemoryManagerUtils.InvokeCGCollect();
+            MemoryManagerUtils.InvokeGCCollect();
         }
 
         private void PrepareDirectoryIfNeeded()
@@ -496,7 +496,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             TextView imageName = view.FindViewById<TextView>(Resource.Id.imageItemTextView);
             ImageView imageView = view.FindViewById<ImageView>(Resource.Id.imageItemImageView);
-            ImageButton imageDelteButton = view.FindViewById<ImageButton>(Resource.Id.imageItemDeleteButton);
+            ImageButton imageDeleteButton = view.FindViewById<ImageButton>(Resource.Id.imageItemDeleteButton);
             imageName.Text = data.CapturedImageName ?? data.PmsThumbnailName;
 
             if (!isGlobalImageThumbnail)
@@ -520,7 +520,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
                 imageView.Visibility = ViewStates.Visible;
 
-                imageDelteButton.Click += delegate (object sender, EventArgs args)
+                imageDeleteButton.Click += delegate (object sender, EventArgs args)
                 {
                     ShowAlertDialog_DeleteImage(data);
                 };
@@ -544,7 +544,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
                     _logger.Error(_tag, $"AddImage - exception occured: {e.Message}");
                 }
 
-                imageDelteButton.Visibility = ViewStates.Gone;
+                imageDeleteButton.Visibility = ViewStates.Gone;
             }
 
             return view;
