@@ -67,8 +67,8 @@ namespace Compass.SpeedLimit.Droid.Core.Base.Adapters
                 tView.SetSingleLine(true);
                 tView.Ellipsize = TextUtils.TruncateAt.End;
 
-                var position_adapter = position - 1;
-                tView.Text = _stringSelector(this[position_adapter]);
+                var dataPosition = position - 1;
+                tView.Text = _stringSelector(this[dataPosition]);
             }
 
             return view;

@@ -15,7 +15,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         void LocationSelectionScreen();
 
-        void LocationSelectionScreen(MapLocation sign);
+        void LocationSelectionScreen(MapLocation location);
 
         void SetSignFormFragment(ISignFormFragment<int, global::Compass.SpeedLimit.Core.Entities.Sign> signFormFragment);
     }

@@ -46,7 +46,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         private View _editLocationLayout;
         private TouchableWrapper _touchableWrapper;
         private View _errorGooglePlayServiceLayout;
-        private ISignFormFragment<int, Entities.Sign> _signFormFormFragment;
+        private ISignFormFragment<int, Entities.Sign> _signFormFragment;
         private IMenuItem _sortSignsMenuItem;
         private Button _setLocationButton;
         private TextView _accuracyView;
@@ -59,7 +59,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         private bool _editLocationLayoutEnable;
         private bool _showMenuSignFilter;
 
-        private SpeedLimitGps _speedLimitsLimitGps;
+        private SpeedLimitGps _speedLimitGps;
         private MapLocation _mapLocation;
 
         private ISpeedLimitsMapPresenter _mapPresenter;
@@ -90,7 +90,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             _mapPresenter = new SpeedLimitsMapPresenterImpl(_logger, SpeedLimitApp.Current.Services, this);
 
-            _speedLimitsLimitGps = SpeedLimitApp.Current.SpeedLimitGpsListener;
+            _speedLimitGps = SpeedLimitApp.Current.SpeedLimitGpsListener;
 
             HasOptionsMenu = true;
 
@@ -151,7 +151,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             CheckPlayServices();
 
-            _speedLimitsLimitGps.OnAccuracyChange += SetAccuracyView;
+            _speedLimitGps.OnAccuracyChange += SetAccuracyView;
 
             SetAccuracyView(-1);
 
@@ -159,7 +159,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             var newIsToClustering = PreferencesUtils.GetBoolean("pref_clustering", true);
 
-            var doRefresh = !_editLocationLayoutEnable && (_signFormFormFragment == null || newIsToClustering != _isToClustering);
+            var doRefresh = !_editLocationLayoutEnable && (_signFormFragment == null || newIsToClustering != _isToClustering);
 
             _isToClustering = newIsToClustering;
 
@@ -315,7 +315,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         public void GoToCurrentOrLastPosition()
         {
             _logger.Info(FragmentTag, nameof(GoToCurrentOrLastPosition) + "()");
-            var latLng = _speedLimitsLimitGps.GetCurrentPosition();
+            var latLng = _speedLimitGps.GetCurrentPosition();
             if (_googleMap == null || latLng == null)
             {
                 return;
@@ -371,7 +371,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         {
             base.OnDestroy();
             _logger.Info(FragmentTag, nameof(OnDestroy) + "()");
-            _speedLimitsLimitGps.ResetEventListeners();
+            _speedLimitGps.ResetEventListeners();
         }
 
         protected override IAbstractPresenter GetAbstractPresenter()
@@ -382,7 +382,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         public void SetSignFormFragment(ISignFormFragment<int, Entities.Sign> signFormFragment)
         {
             _logger?.Info(FragmentTag, nameof(SetSignFormFragment) + "()");
-            _signFormFormFragment = signFormFragment;
+            _signFormFragment = signFormFragment;
         }
 
         public void ViewSignScreen()
@@ -547,11 +547,11 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
         private void OnClickMarker(SignClusterItem speedClusterItem)
         {
-            _signFormFormFragment?.ShowSignScreen(speedClusterItem.SignGlobal.Id);
+            _signFormFragment?.ShowSignScreen(speedClusterItem.SignGlobal.Id);
 
             if (_currentSignSelected?.Marker != null)
             {
-                if (_currentSignSelected.Marker.Id == speedClusterItem.Marker.Id && _signFormFormFragment == null)
+                if (_currentSignSelected.Marker.Id == speedClusterItem.Marker.Id && _signFormFragment == null)
                 {
                     var newIntent = new Intent(Activity, typeof(CaptureNewSignActivity));
                     newIntent.PutExtra("edit_sign", true);
@@ -639,7 +639,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             _currentSignSelected = null;
 
-            _signFormFormFragment?.ShowSignScreen(-1);
+            _signFormFragment?.ShowSignScreen(-1);
         }
 
         private LatLngBounds CalculateTheBoundsForSigns(IEnumerable<Entities.Sign> signs)

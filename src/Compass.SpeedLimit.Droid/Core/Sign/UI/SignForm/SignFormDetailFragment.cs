@@ -176,7 +176,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
                 (ContextThemeWrapper)Activity,
                 "please select",
                 signDetailAttributes.Sizes,
-                sizes => sizes.Name);
+                size => size.Name);
 
             _sizeSpinner.Adapter = sizeAdapter;
             _sizeSpinner.ItemSelected += (sender, args) =>

@@ -172,10 +172,10 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         private void GetLocationBtnClick()
         {
-            var mapLocation = JsonConvert.SerializeObject(_mapLocation);
+            var mapLocationJson = JsonConvert.SerializeObject(_mapLocation);
 
             var intent = new Intent(Activity, typeof(LocationMapActivity));
-            intent.PutExtra("map_location", mapLocation);
+            intent.PutExtra("map_location", mapLocationJson);
             StartActivityForResult(intent,1);
         }
 

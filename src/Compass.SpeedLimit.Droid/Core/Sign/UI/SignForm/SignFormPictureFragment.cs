@@ -56,7 +56,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         private TextView _signFormPictureCount;
         private bool _autoScrollDown;
         private ImageButton _btnThumbnailDownload;
-        private ProgressBar _ThumbnailDownloadInProgress;
+        private ProgressBar _thumbnailDownloadInProgress;
 
         private string _thumbnailsFolderPath;
 
@@ -115,7 +115,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             _btnThumbnailDownload = view.FindViewById<ImageButton>(Resource.Id.btnThumbnailDownload);
             _btnThumbnailDownload.Click += BtnThumbnailDownload_Click;
 
-            _ThumbnailDownloadInProgress = view.FindViewById<ProgressBar>(Resource.Id.ThumbnailDonloadInProgress);
+            _thumbnailDownloadInProgress = view.FindViewById<ProgressBar>(Resource.Id.ThumbnailDonloadInProgress);
 
             return view;
         }
@@ -141,7 +141,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             Activity?.RunOnUiThread(() =>
             {
                 _btnThumbnailDownload.Visibility = ViewStates.Gone;
-                _ThumbnailDownloadInProgress.Visibility = ViewStates.Visible;
+                _thumbnailDownloadInProgress.Visibility = ViewStates.Visible;
             });
 
             try
@@ -177,7 +177,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             Activity?.RunOnUiThread(() =>
             {
-                _ThumbnailDownloadInProgress.Visibility = ViewStates.Gone;
+                _thumbnailDownloadInProgress.Visibility = ViewStates.Gone;
                 _btnThumbnailDownload.Visibility = ViewStates.Visible;
             });
             _logger.Info(_tag, "DownloadThumbnails - finished");
@@ -259,14 +259,14 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
                 List<SignImage> allImages = _currentSignPicture.SignImages
                     .Where(p => !string.IsNullOrEmpty(p.PmsThumbnailName))
                     .ToList();
-                foreach (SignImage tmpImage in allImages)
+                foreach (SignImage signImage in allImages)
                 {
-                    if (!displayedImageNames.Contains(tmpImage.PmsThumbnailName))
+                    if (!displayedImageNames.Contains(signImage.PmsThumbnailName))
                     {
                         imageCount++;
 
-                        View l_view = AddImage(tmpImage, true);
-                        _linearLayoutImageContainer.AddView(l_view);
+                        View itemImageView = AddImage(signImage, true);
+                        _linearLayoutImageContainer.AddView(itemImageView);
                     }
                 }
             }
@@ -306,14 +306,14 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
                 List<SignImage> allImages = _currentSignPicture.SignImages
                     .Where(p => !string.IsNullOrEmpty(p.CapturedImageName))
                     .ToList();
-                foreach (SignImage tmpImage in allImages)
+                foreach (SignImage signImage in allImages)
                 {
-                    if (!displayedImageNames.Contains(tmpImage.CapturedImageName))
+                    if (!displayedImageNames.Contains(signImage.CapturedImageName))
                     {
                         imageCount++;
 
-                        View l_view = AddImage(tmpImage, false);
-                        _linearLayoutImageContainer.AddView(l_view);
+                        View itemImageView = AddImage(signImage, false);
+                        _linearLayoutImageContainer.AddView(itemImageView);
                     }
                 }
 
@@ -412,7 +412,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         private void PrepareDirectoryIfNeeded()
         {
             var picturesDir = GetImagesDir();
-            var tradosDir = new Java.IO.File(picturesDir);
+            var picturesDirFile = new Java.IO.File(picturesDir);
 
             string picturesFolder = PreferencesUtils.GetString("pref_pictures_folder", "");
 
@@ -445,13 +445,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             }
 
             string photoName = GeneratePhotoName();
-            string signatureFilePath;
+            string photoFilePath;
             using (Stream stream = await photo.OpenReadAsync())
             {
-                signatureFilePath = await LocalStorageUtil.StoreAttachment(stream, GetImagesDir(), photoName);
+                photoFilePath = await LocalStorageUtil.StoreAttachment(stream, GetImagesDir(), photoName);
             }
 
-            AddImageToScreen(photoName, signatureFilePath);
+            AddImageToScreen(photoName, photoFilePath);
         }
 
         private void StartCamera()
