@@ -50,7 +50,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
             _logger.Info(Tag, "OnCreate()");
             base.OnCreate(savedInstanceState);
 
-            _preferences = ((Context)Activity).GetSharedPreferences(SpeedLimitApp.Current.GeneralPreferencesFileName, FileCreationMode.Private);
+            _preferences = Activity.GetSharedPreferences(SpeedLimitApp.Current.GeneralPreferencesFileName, FileCreationMode.Private);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void OnAuthenticating()
         {
-            ((Activity)Activity)?.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 _logger.Info(Tag, "OnAuthenticating()");
 
@@ -160,7 +160,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void OnLoginSuccess(User user)
         {
-            ((Activity)Activity)?.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 _logger.Info(Tag, "OnLoginSuccess() UserId: " + user.Id);
 
@@ -170,7 +170,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                 Insights.Track(trackName, trackAttributes);
 
                 SpeedLimitApp.Current.CurrentUser = user;
-                ((Context)Activity).GetSharedPreferences(SpeedLimitApp.Current.CurrentPreferenceFileName, FileCreationMode.Private);
+                Activity.GetSharedPreferences(SpeedLimitApp.Current.CurrentPreferenceFileName, FileCreationMode.Private);
 
                 bool isFirstRun = PreferencesUtils.GetBoolean(HomeActivity.FirstRunPreferencesKey, true);
                 bool isAutoSync = PreferencesUtils.GetBoolean(BaseActivity.AutoSyncKey, true);
@@ -210,7 +210,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                 }
 
                 StartActivity(new Intent(Activity, typeof(HomeActivity)));
-                ((Activity)Activity).Finish();
+                Activity.Finish();
             });
         }
 
@@ -219,7 +219,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void OnLoginFail(string message)
         {
-            ((Activity)Activity)?.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 _logger.Info(Tag, "OnLoginFail()");
 
@@ -236,7 +236,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void ApplicationUpdateRequest()
         {
-            ((Activity)Activity)?.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 new AlertDialog.Builder(Activity)
                     .SetTitle("Update available")
@@ -249,7 +249,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                         intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
                         intent.SetData(Android.Net.Uri.Parse(AppConfig.GooglePlayStoreUrl));
                         StartActivity(intent);
-                        ((Activity)Activity).Finish();
+                        Activity.Finish();
                     })
                     // show it
                     .Show();
@@ -261,7 +261,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void OnSyncStart(bool background)
         {
-            ((Activity)Activity)?.RunOnUiThread(
+            Activity?.RunOnUiThread(
              () =>
              {
                  _loginForm.Visibility = ViewStates.Gone;
@@ -285,7 +285,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                              progressDiscrete = currentProgress;
                              progressBar.IncrementProgressBy(1);
 
-                             ((Activity)Activity).RunOnUiThread(
+                             Activity.RunOnUiThread(
                                  () => { progressStatus.Text = progressBar.Progress + "%"; });
                          }
 
@@ -293,7 +293,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                      }
 
                      // Set the progress status and progress icon visibility on the main thread
-                     ((Activity)Activity).RunOnUiThread(
+                     Activity.RunOnUiThread(
                          () => { progressStatus.Text = progressBar.Progress + "%"; });
                  });
              });
@@ -304,7 +304,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void OnSyncFinish(bool background)
         {
-            ((Activity)Activity)?.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 ProgressBar progressBar = _loadingSync.FindViewById<ProgressBar>(Resource.Id.progressBarSync);
                 progressBar.Progress = progressBar.Max;
@@ -313,7 +313,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
                 _preferences.Edit().PutString(CountyPreferencesKey, _countySelected).Apply();
 
                 StartActivity(new Intent(Context, typeof(HomeActivity)));
-                ((Activity)Activity).Finish();
+                Activity.Finish();
             });
         }
 
@@ -322,7 +322,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
         /// </summary>
         public void OnSyncFailed(string message)
         {
-            ((Activity)Activity)?.RunOnUiThread(() =>
+            Activity?.RunOnUiThread(() =>
             {
                 ProgressBar progressBar = _loadingSync.FindViewById<ProgressBar>(Resource.Id.progressBarSync);
                 progressBar.Progress = progressBar.Max;
@@ -433,7 +433,7 @@ namespace Compass.SpeedLimit.Droid.Core.Login.UI
             imm.HideSoftInputFromWindow(_passwordEditText.WindowToken, 0);
 
             // proceed authenticate
-            string versionName = ((Context)Activity).PackageManager.GetPackageInfo(((Context)Activity).PackageName, 0).VersionName;
+            string versionName = Activity.PackageManager.GetPackageInfo(Activity.PackageName, 0).VersionName;
             _loginPresenterImpl.Login(new UserLogin { UserName = _usernameEditText.Text.Trim(), Password = _passwordEditText.Text }, versionName);
         }
     }

@@ -175,7 +175,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
 
             _googleMap = googleMap;
 
-            _mClusterManager = new ClusterManager((Activity) Activity, googleMap);
+            _mClusterManager = new ClusterManager(Activity, googleMap);
 
             _googleMap.CameraChange += _googleMap_CameraChange;
             _googleMap.MarkerClick += _googleMap_MarkerClick;
@@ -614,9 +614,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
             layers.SetBounds(0, 0, canvas.Width, canvas.Height);
             layers.Draw(canvas);
 
-            var bitmapDescriptor = BitmapDescriptorFactory.FromBitmap(bitmap);
-
-            return bitmapDescriptor;
+            return BitmapDescriptorFactory.FromBitmap(bitmap);
         }
 
         private void UnSelectedSign()
@@ -690,8 +688,7 @@ namespace Compass.SpeedLimit.Droid.Core.Map.UI
         {
             _logger.Info(FragmentTag, nameof(OnSetLocationClick) + "()");
 
-            var currentTime = DateTime.Now;
-            _mapLocation.SetLocationTime = currentTime;
+            _mapLocation.SetLocationTime = DateTime.Now;
             _mapLocation.Location = new Coordinates(_googleMap.CameraPosition.Target.Latitude,
                 _googleMap.CameraPosition.Target.Longitude);
 

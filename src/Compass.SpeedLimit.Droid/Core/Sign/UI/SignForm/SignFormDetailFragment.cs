@@ -108,7 +108,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set Status spinner
             var statusAdapter = new HintBaseAdapter<Status>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.Statuses,
                 status => status.Name);
@@ -133,7 +133,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set A limit spinner
             var limitAAdapter = new HintBaseAdapter<StatusSpeedLimit>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.SpeedLimits,
                 limitA => limitA.Label);
@@ -153,7 +153,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set B limit spinner
             var limitBAdapter = new HintBaseAdapter<StatusSpeedLimit>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.SpeedLimits,
                 limitB => limitB.Label);
@@ -173,7 +173,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set Size Spinner
             var sizeAdapter = new HintBaseAdapter<Size>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.Sizes,
                 size => size.Name);
@@ -187,7 +187,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set Mounting Spinner
             var mountingAdapter = new HintBaseAdapter<Mounting>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.Mountings,
                 mounting => mounting.Name);
@@ -200,7 +200,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set Maintenance Required Spinner
             var maintenanceRequireAdapter = new HintBaseAdapter<MaintenanceIssue>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.MaintenanceIssues,
                 maintenanceIssue => maintenanceIssue.Name);
@@ -213,7 +213,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
             //Set Maintenance Pirority Spinner
             var maintenancePriorityAdapter = new HintBaseAdapter<MaintenancePriority>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 signDetailAttributes.MaintenancePriorities,
                 maintenancePriority => maintenancePriority.Name);
@@ -234,7 +234,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             //Set Limit A
             _limitASpinner.Tag = CodeSelectPosition;
             _limitASpinner.Adapter = new HintBaseAdapter<StatusSpeedLimit>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 speedSignLimits,
                 limitA => limitA.Label);
@@ -242,7 +242,7 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
             //Set B Limit
             _limitBSpinner.Tag = CodeSelectPosition;
             _limitBSpinner.Adapter = new HintBaseAdapter<StatusSpeedLimit>(
-                (ContextThemeWrapper)Activity,
+                Activity,
                 "please select",
                 speedSignLimits,
                 limitB => limitB.Label);

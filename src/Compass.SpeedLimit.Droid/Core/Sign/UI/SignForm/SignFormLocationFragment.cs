@@ -153,14 +153,12 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
         {
             _logger.Info(FragmentTag, nameof(GetSign) + "()");
 
-            var checkInputValidation = CheckInputValidation(new SignLocation()
+            return CheckInputValidation(new SignLocation()
             {
                 Latitude = _mapLocation?.Location?.Latitude,
                 Longitude = _mapLocation?.Location?.Longitude,
                 IsAdjusted = _mapLocation != null && _mapLocation.AdjustedLocation,
             });
-
-            return checkInputValidation;
         }
 
         public bool BackPressed()

@@ -552,13 +552,13 @@ namespace Compass.SpeedLimit.Droid.Core.Sign.UI.SignForm
 
         private void ImageClick(SignImage image)
         {
-            View imageView = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.sign_form_picture_zoom_item, null);
+            View imageView = Activity.LayoutInflater.Inflate(Resource.Layout.sign_form_picture_zoom_item, null);
             ImageView zoomLayoutItemImageView = imageView.FindViewById<ImageView>(Resource.Id.zoomLayoutItemImageView);
 
             if (image.PmsId > 0)
             {
                 GetImageBitmapFromService(image.PmsId)
-                    .ContinueWith(task => ((Activity)Activity).RunOnUiThread((() =>
+                    .ContinueWith(task => Activity.RunOnUiThread((() =>
                     {
                         zoomLayoutItemImageView.SetImageBitmap(task.Exception != null ? GetThumbnail(image, 200) : task.Result);
                     }))); //shows image. In case of error, replace with thumbnail
