@@ -20,9 +20,9 @@ public class TaskMonitor{
         _startAction = startAction;
         return this;}
 
-        Action _finsihAction;
+        Action _finishAction;
         public TaskMonitor WhenFinished(Action finishAction){
-        _finsihAction = finishAction;
+        _finishAction = finishAction;
         return this;
         }
 
@@ -57,7 +57,7 @@ public class TaskMonitor{
                 this._exceptionAction?.Invoke(error);
             }
             finally{
-                this._finsihAction?.Invoke();
+                this._finishAction?.Invoke();
             }
         }
 
@@ -71,7 +71,7 @@ public class TaskMonitor{
                 this._exceptionAction?.Invoke(error);
             }
             finally{
-                this._finsihAction?.Invoke();
+                this._finishAction?.Invoke();
             }
         }
 
@@ -98,7 +98,7 @@ public class TaskMonitor{
              this._exceptionAction?.Invoke(error);
             }
             finally{
-                this._finsihAction?.Invoke();
+                this._finishAction?.Invoke();
             }
 
         }
@@ -128,7 +128,7 @@ public class TaskMonitor{
              this._exceptionAction?.Invoke(error);
             }
             finally{
-                this._finsihAction?.Invoke();
+                this._finishAction?.Invoke();
             }
 
         }
